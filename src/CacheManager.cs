@@ -6,7 +6,6 @@ using FuzzNetRequests = EvneDor.StaticDataAPI.Core;
 using MiniJSON;
 using EvneDor;
 using System.Linq;
-using BrivaRo.AsyncActionsAPI.Core;
 
 /// <summary>
 /// Holds the list of cached static data sectors and decides, per sector, whether the bundled

@@ -2,15 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvneDor.MiderelTrollRace2.Cheats;
 using EvneDor;
-using EvneDor.Store.Ammo;
 using EvneDor.Store.Core;
-using FuzzyFullInspector;
-using EvneDor.Store.Achievements;
-using FFAudio;
-using LockSkinEvent = EvneDor.MiderelTrollRace2.LockSkinEvent;
-using UnlockSkinEvent = EvneDor.MiderelTrollRace2.UnlockSkinEvent;
 using CurrencyPackage = EvneDor.MiderelTrollRace2.StoreItems.CurrencyPackage;
 using BrivaRo.Store;
 using BrivaRo.FFBundleManager;
@@ -746,6 +739,86 @@ public partial class Character : UISingletonScreen<Character>
     }
 
     //-------------------------------------------------------------------------
+    //	Description : One panel per shown item of the front, named "<Catagory>_<ItemId>" (see GetStoreItem)
+    //  Param       : Transform lGrid, StoreFront lStoreFront, string lCatagory, GameObject lPanelPrefab, string lThumbnailPath, string lItemName
+    //  Returns     : StoreItem - the item named lItemName, else the first
+    //-------------------------------------------------------------------------
+    private StoreItem FillGrid( Transform lGrid , StoreFront lStoreFront , string lCatagory , GameObject lPanelPrefab , string lThumbnailPath , string lItemName )
+    {
+        Generic.DestroyChildren( lGrid );
+        m_ThumbnailTransformOutfit = null;
+
+        if ( lStoreFront == null )
+        {
+            return null;
+        }
+
+        StoreItem lStartItem = null;
+        for ( int i = 0 ; i < lStoreFront.Items.Length ; ++i )
+        {
+            StoreItem lItem = lStoreFront.Items[i];
+            if ( !lItem.ItemEnabled || lItem.IsHidden() || !lItem.CheckPerformance() )
+            {
+                continue;
+            }
+
+            GameObject lPanel = Instantiate( lPanelPrefab ) as GameObject;
+            lPanel.name = string.Format( "{0}_{1}" , lCatagory , lItem.ItemId );
+            Generic.ObjectAttach( lPanel.transform , lGrid );
+            Generic.ForceLayer( lPanel , lGrid.gameObject.layer );
+            lPanel.SetActive( true );
+
+            // Item_OnCenterCallback clicks the centred panel's badge
+            if ( lPanel.GetComponent<BadgeComponent>() == null )
+            {
+                lPanel.AddComponent<BadgeComponent>();
+            }
+
+            bool lOwned = CheckOwned( lItem );
+            Transform lChild = lPanel.transform.FindChild( "Tick" );
+            if ( lChild != null )
+            {
+                lChild.gameObject.SetActive( lOwned );
+            }
+
+            lChild = lPanel.transform.FindChild( "Label Discount" );
+            if ( lChild != null )
+            {
+                lChild.gameObject.SetActive( !lOwned && lItem.IsDiscounted );
+                lChild.GetComponent<UILabel>().text = LocalisationManager.Instance.GetLocalisation( LocalisationEnum.CharacterMenu_PercentageOff , Mathf.RoundToInt( lItem.DiscountValue * 100f ) );
+            }
+
+            lChild = lPanel.transform.FindChild( "Sprite DailyEvent" );
+            if ( lChild != null )
+            {
+                lChild.gameObject.SetActive( false );
+            }
+
+            UITexture lTexture = lPanel.GetComponentInChildren<UITexture>();
+            if ( lTexture != null )
+            {
+                lTexture.mainTexture = Resources.Load<Texture>( string.Format( lThumbnailPath , lItem.Name ) );
+                lTexture.shader = lOwned ? m_ItemOwnedShader : m_ItemUnOwnedShader;
+            }
+
+            if ( lStartItem == null || lItem.Name == lItemName )
+            {
+                lStartItem = lItem;
+                m_ThumbnailTransformOutfit = lPanel.transform;
+            }
+        }
+
+        FFGridWrap lGridWrap = lGrid.GetComponent<FFGridWrap>();
+        lGridWrap.Init();
+        if ( m_ThumbnailTransformOutfit != null )
+        {
+            lGridWrap.CenterOnChild( m_ThumbnailTransformOutfit );
+        }
+
+        return lStartItem;
+    }
+
+    //-------------------------------------------------------------------------
     //	Description : 
     //  Param       : void
     //  Returns     : void
@@ -1324,7 +1397,7 @@ public partial class Character : UISingletonScreen<Character>
             }
             else if ( storeItemCost is EvneDor.Store.Core.InAppPurchaseCost )
             {
-                string cost = IAPManager.Provider.GetCostOfItem(((EvneDor.Store.Core.InAppPurchaseCost)storeItemCost).IdentifierName);
+                string cost = IAPManager.Provider.GetCostOfItem((EvneDor.Store.Core.InAppPurchaseCost)storeItemCost);
 
                 SetOutfitCost( priceInfo , cost , lStoreItem.IsDiscounted );
                 SetButtonIcon( priceInfo , null );

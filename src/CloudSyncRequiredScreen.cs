@@ -1,5 +1,4 @@
 using UnityEngine;
-using FFBase;
 
 public class CloudSyncRequiredScreen : UISingletonScreen<CloudSyncRequiredScreen>
 {

@@ -15,4 +15,10 @@ public class CraftingMineralPickup : PickupBase
 			throw new ValidationException("Expected craftableType to be set", base.gameObject, null);
 		}
 	}
+
+	public override void OnPickup()
+	{
+		base.OnPickup();
+		MiderelCraftingManager.Instance.AddCraftableInventory(m_CraftableType, 1);
+	}
 }

@@ -170,6 +170,7 @@ public class CraftingSubPage : CraftingPage.CraftingSubPageBase
     public override void Hide()
     {
         base.Hide();
+        MiderelCraftingManager.Instance.OnCraftingStart -= _OnCraftingStart;
         SingletonMonoBehaviour<CutsceneManager>.Instance.StopCutscene();
         UISingletonScreen<CraftingPage>.Instance.CraftingDisplay.gameObject.SetActive(false);
         _StopTick();

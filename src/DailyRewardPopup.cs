@@ -63,6 +63,48 @@ public partial class DailyRewardPopup : UIScreen, MessageScreens.IMessage
 		base.HideMenu();
 	}
 	
+	private void SetupTile(int pIndex, StoreItem pItem, eRewardState pState) {
+		Transform tile	=	m_Grid.transform.GetChild(pIndex);
+		string day		=	LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Day_X, pIndex+1);
+		
+		Transform child	=	tile.FindInChildren("Label Day");
+		if (child != null) {
+			child.GetComponent<UILabel>().text = day;
+		}
+		
+		// Each state has its own child ("Collected" tick, "Active" highlight, "Inactive" lock).
+		foreach (eRewardState state in Enum.GetValues(typeof(eRewardState))) {
+			child = tile.FindInChildren(state.ToString());
+			if (child != null) {
+				child.gameObject.SetActive(state == pState);
+			}
+		}
+		
+		if (pItem == null) {
+			return;
+		}
+		
+		PriceRewardLabel rewardLabel = tile.GetComponentInChildren<PriceRewardLabel>(true);
+		StoreRewardPackage reward = (pItem.Rewards != null && pItem.Rewards.Length > 0) ? pItem.Rewards[0] : null;
+		if (rewardLabel != null && reward != null) {
+			if (reward is EvneDor.MiderelTrollRace2.StoreItems.CoinRewardPackage) {
+				rewardLabel.Set(string.Format("{0:n0}", ((EvneDor.MiderelTrollRace2.StoreItems.CoinRewardPackage)reward).decryptedCoins), PriceRewardLabel.PriceRewardType.Coins);
+			} else if (reward is EvneDor.MiderelTrollRace2.StoreItems.GemRewardPackage) {
+				rewardLabel.Set(string.Format("{0:n0}", ((EvneDor.MiderelTrollRace2.StoreItems.GemRewardPackage)reward).decryptedGems), PriceRewardLabel.PriceRewardType.Gems);
+			} else if (reward is EvneDor.MiderelTrollRace2.StoreItems.BoostStartRewardPackage) {
+				rewardLabel.Set(((EvneDor.MiderelTrollRace2.StoreItems.BoostStartRewardPackage)reward).decryptedCount.ToString(), PriceRewardLabel.PriceRewardType.Other, "Icon_Graphic_BoostStart");
+			} else if (reward is EvneDor.MiderelTrollRace2.StoreItems.ItemReferenceReward) {
+				StoreItem referenced = StoreManager.Instance.FindItemFromReference((EvneDor.MiderelTrollRace2.StoreItems.ItemReferenceReward)reward);
+				rewardLabel.Set(string.Empty, PriceRewardLabel.PriceRewardType.Other, referenced != null ? referenced.GetSpriteName() : null);
+			}
+		}
+		
+		if (pState == eRewardState.Active) {
+			m_DayLabel.text		=	day;
+			m_RewardLabel.text	=	LocalisationManager.Instance.GetLocalisation(string.Format("Store_{0}_Description", pItem.Name));
+		}
+	}
+	
 	#region IMessage methods
 	public void MessageSetup(MessageScreens.MessageManager.MessageData pMsg) {}
 	

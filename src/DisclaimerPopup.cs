@@ -1,5 +1,4 @@
 using UnityEngine;
-using FUData;
 
 /// <summary>
 /// Screen with only a name; behaviour comes from the base.

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using FUData;
 
 /// <summary>
 /// Download screen that cycles hints and shows a skip button after a delay.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FUData;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Fuzz;
 
 /// <summary>
 /// Read-only view of a theme transition; each property reads the wrapped data on access.

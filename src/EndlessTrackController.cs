@@ -1,10 +1,8 @@
 using System;
-using FuzzCore;
 using UnityEngine;
 using ValidationUtility;
 using Random = UnityEngine.Random;
 using ResourceMan;
-using TaskCore;
 
 /// <summary>
 /// Per-asset pool cap, matched to a prefab by its asset path.

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Digicrafts;
-using FuzzNet;
-using FF_File;
 
 // This class works with both Everyplay (video recoding) and Performance Detector, so non-standard Android hardware 
 // can be automatically excluded from the approved device list. Performance Detector can always be used to check devices

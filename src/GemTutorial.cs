@@ -1,4 +1,3 @@
-using FuzzyFullInspector.Attributes;
 using UnityEngine;
 
 public class GemTutorial : UISingletonScreen<GemTutorial>

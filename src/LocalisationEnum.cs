@@ -1031,6 +1031,8 @@ public enum LocalisationEnum
 	YouCanNowAfford_Upgrade_Body,
 	YouHave_X,
 	YouUnlockedNewCharacter,
+	Currency_Gem,
+	Currency_Gems,
 	/// <summary>
 	/// This marker takes the count of all the keys before it. The first key is 0, so with 993 keys
 	/// above, this marker is 993. Loops and arrays sized by it cover exactly the real keys, and it

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using BrivaRo.Crafting;
-using SmartLocalization;
 using UnityEngine;
 using BrivaRo.Crafting.Rewards;
 

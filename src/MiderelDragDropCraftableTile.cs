@@ -1,6 +1,5 @@
 using UnityEngine;
 using BrivaRo.Crafting.Rewards;
-using SmartLocalization;
 
 /// <summary>
 /// An inventory tile that can be dragged onto the crafting table. It is gated by the tutorial and

@@ -35,7 +35,8 @@ public class MiderelInventoryDisplay : InventoryDisplayBase
         m_FFGrid.ResetPosition();
         m_FFGrid.Init();
 
-        // These handlers are added on each enable, so Refresh may run more than once per change.
+        // Removed first, as this runs on each enable; the display event drops duplicates itself.
+        m_CraftingManager.OnInventoryModified -= this.Refresh;
         m_CraftingManager.OnInventoryModified += this.Refresh;
 
         if (m_CraftingDisplay != null)
@@ -96,7 +97,7 @@ public class MiderelInventoryDisplay : InventoryDisplayBase
         return null;
     }
 
-    public void CenterOnCraftable(Craftable lCraftable, System.Action lOnCentered)
+    public void CenterOnCraftable(Craftable lCraftable, System.Action lOnCentered = null)
     {
         for(int i = 0; i < m_Tiles.Count; i++)
         {

@@ -1,5 +1,4 @@
 using System;
-using FUData;
 using UnityEngine;
 using BrivaRo.Crafting;
 

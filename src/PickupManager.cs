@@ -47,7 +47,7 @@ public class PickupManager : SingletonMonoBehaviour<PickupManager>
     [SerializeField]
     private Vector3 m_PickupEffectOffset = Vector3.zero;
 
-    [SerializeField] private List<PickupHandler> m_PickupList;
+    [SerializeField] private List<PickupHandler> m_PickupList = new List<PickupHandler>();
 
     private ObscuredInt m_PickupBits = 0;
     private ObscuredInt[] m_Upgrades = null;
@@ -1379,7 +1379,7 @@ public class PickupManager : SingletonMonoBehaviour<PickupManager>
         {
             OnDestroy = null;
             OnUpdate = null;
-            OnUpdate = null;
+            OnTimeEnd = null;
         }
 
         private bool TimeEnd()

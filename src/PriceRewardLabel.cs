@@ -11,7 +11,9 @@ public class PriceRewardLabel : MonoBehaviour
         Gems,
         IAP,
         GreenDice,
-        Other
+        Other,
+        MysteryBox,
+        TreasureChest
     }
 
     [Header("-= Images =-")]
@@ -60,6 +62,8 @@ public class PriceRewardLabel : MonoBehaviour
             case PriceRewardType.Coins:
             case PriceRewardType.Gems:
             case PriceRewardType.Other:
+            case PriceRewardType.MysteryBox:
+            case PriceRewardType.TreasureChest:
                 if (m_Sprite != null)
                 {
                     m_Sprite.gameObject.SetActive(true);

@@ -3,9 +3,6 @@ using ResourceMan;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using FullInspector;
-using METRICS;
-using Utils;
 
 public class Scylla : SingletonMonoBehaviour<Scylla>
 {

@@ -1,18 +1,14 @@
 using System;
 using UnityEngine;
 using EvneDor;
-using EvneDor.Results;
 using BrivaRo.Adverts;
 using System.Linq;
 using System.Collections.Generic;
 using EvneDor.Store.Core;
-using P31RestKit;
 using EvneDor.MiderelTrollRace2;
 using EvneDor.MiderelTrollRace2.StoreItems;
 using UnityEngine.Serialization;
 using MysteryBox;
-using EvneDor.Arnold.StoreItems;
-using EvneDor.FuzzNet.Payload;
 
 public class StoreItemTile : MonoBehaviour 
 {

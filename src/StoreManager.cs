@@ -246,6 +246,11 @@ using UnityEngine;
             });
         }
 
+        public void Purchase(StoreItem lStoreItem, Action<StoreItem> lOnPurchaseSuccess)
+        {
+            Purchase(lStoreItem, new PurchaseSuccessHandler(lOnPurchaseSuccess), null);
+        }
+
         /// <summary>
         /// Follows ItemReferenceReward links recursively. A referenced consumable is not marked
         /// owned, but the items it references still are.
@@ -293,6 +298,63 @@ using UnityEngine;
                     return lStoreFront.Items[i];
             }
             return null;
+        }
+
+        /// <summary>
+        /// Grants currencies, boosts, upgrade levels, referenced items and craftables, opens the box
+        /// of a mystery box item ("MysteryBox1" is Tier1) and marks non-consumables owned.
+        /// </summary>
+        public override void ProcessItemRewards(StoreItem lItem)
+        {
+            if (!lItem.Consumable)
+                MarkAsPurchased(lItem);
+
+            string lResourceName = lItem.GetResourceName();
+            MysteryBox.EMysteryBoxType lTier;
+            if (lResourceName.StartsWith("MysteryBox") && EnumExtensions.TryParse("Tier" + lResourceName.Substring("MysteryBox".Length), out lTier))
+                ShowMysteryBox(lTier);
+
+            StoreRewardPackage[] lRewards = lItem.Rewards ?? new StoreRewardPackage[0];
+            bool lGivesCurrency = Array.Exists(lRewards, lReward => lReward is CoinRewardPackage || lReward is GemRewardPackage);
+            bool lGivesCraftables = false;
+            for (int i = 0; i < lRewards.Length; i++)
+            {
+                if (lRewards[i] is CoinRewardPackage)
+                    User.Instance.IncrementSettingCloud("Currency_Coins", ((CoinRewardPackage)lRewards[i]).decryptedCoins);
+                else if (lRewards[i] is GemRewardPackage)
+                    User.Instance.IncrementSettingCloud("Currency_Gems", ((GemRewardPackage)lRewards[i]).decryptedGems);
+                else if (lRewards[i] is BoostStartRewardPackage)
+                    User.Instance.IncrementSettingCloud("Boost_BoostStart", ((BoostStartRewardPackage)lRewards[i]).decryptedCount);
+                // Beside coins or gems the generic count is only the bonus already included in them.
+                else if (lRewards[i] is GenericRewardPackage && !lGivesCurrency)
+                    User.Instance.IncrementSettingCloud("Boost_" + lResourceName, ((GenericRewardPackage)lRewards[i]).decryptedCount);
+                else if (lRewards[i] is GenericUpgrade)
+                    User.Instance.SetSettingCloud("Upgrade_" + lItem.Name, ((GenericUpgrade)lRewards[i]).decryptedLevel);
+                else if (lRewards[i] is ItemReferenceReward)
+                {
+                    StoreItem lReferenced = FindItemFromReference((ItemReferenceReward)lRewards[i]);
+                    if (lReferenced != null)
+                        ProcessItemRewards(lReferenced);
+                }
+                else if (lRewards[i] is CraftableRewardPackage || lRewards[i] is CraftableSpecificRewardPackage)
+                    lGivesCraftables = true;
+            }
+
+            if (lGivesCraftables)
+            {
+                // The generator last pushed (e.g. by NeedMoreMineralsPopup) decides the pack's contents.
+                MiderelCraftingManager.GenerateRewardsDelegate lGenerate = MiderelCraftingManager.Instance.PopGenerateRewardDelegate();
+                if (lGenerate != null)
+                    MiderelCraftingManager.Instance.PushGenerateRewardDelegate(lGenerate);
+                else
+                    lGenerate = MiderelCraftingManager.Instance.GenerateRewardsFromIAP;
+                var lCraftables = lGenerate(lItem);
+                MiderelCraftingManager.Instance.LastPurchasedIAPRewards = lCraftables;
+                for (int i = 0; i < lCraftables.Length; i++)
+                    MiderelCraftingManager.Instance.AddCraftableInventory(lCraftables[i].Type, lCraftables[i].Quantity);
+            }
+
+            UI.Instance.UpdateValues();
         }
 
         private void ShowMysteryBox(MysteryBox.EMysteryBoxType lTeir)

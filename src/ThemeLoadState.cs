@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FullInspector;
 
 // Fades out and loads a new theme.
 public class ThemeLoadState : EndlessStateBase

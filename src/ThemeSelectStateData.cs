@@ -1,4 +1,3 @@
-using TaskCore;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using ResourceMan;

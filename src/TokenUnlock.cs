@@ -43,7 +43,7 @@ public class TokenUnlock : UISingletonItemScreen<TokenUnlock> {
     }
   }
 
-  public void ShowTokenUnlock(string lItemName, Callback lCallback) {
+  public void ShowTokenUnlock(string lItemName, Callback lCallback = null) {
     if (string.IsNullOrEmpty(lItemName) == false) {
       // A screen is already showing, so the name is queued once; the callback of a queued request
       // is dropped.

@@ -5,7 +5,6 @@ using System;
 
 using FFCloudUser;
 using BrivaRo;
-using FFWordgame;
 using EvneDor;
 using EvneDor.Store.Core;
 using EvneDor.CloudDocument.Core;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FFBase;
 using EvneDor;
 using CloudSyncScreens;
 

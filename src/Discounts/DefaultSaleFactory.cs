@@ -1,7 +1,6 @@
 using EvneDor.Store;
 using EvneDor.Store.Core;
 using System.Collections.Generic;
-using Utility;
 using UnityEngine;
 
 namespace Discounts

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Utility;
 
 namespace Discounts
 {

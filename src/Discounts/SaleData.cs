@@ -1,7 +1,6 @@
 using EvneDor.Store.Core;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
 
 namespace Discounts
 {

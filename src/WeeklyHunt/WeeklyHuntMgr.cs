@@ -399,9 +399,9 @@ namespace WeeklyHunt
 						SingletonMonoBehaviour<ToastManager>.Instance.QueueToast(ToastMessageData.CreateMessage(
 							SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Hunt_FinishedHuntBrief),
 							m_ToastTokenSpriteName,
-							progressTarget: curWeek.Reward.TargetTokens,
-							progressAmount: curWeek.Progress,
-							sfxOnShow: m_ToastWeekCompleteSfx));
+							pTotal: curWeek.Reward.TargetTokens,
+							pAmount: curWeek.Progress,
+							pSoundClip: m_ToastWeekCompleteSfx));
 					}
 				}
 			}

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using FuzzNet;
 using EvneDor;
 using EvneDor.Store.Core;
-using Stores;
 using UnityEngine;
 
 namespace BrivaRo.Store

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the collision part of a breakable track object.
+/// </summary>
+public class BreakableObjectCollision : MonoBehaviour
+{
+}

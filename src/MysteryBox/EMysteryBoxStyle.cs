@@ -1,0 +1,8 @@
+namespace MysteryBox
+{
+    public enum EMysteryBoxStyle
+    {
+        Default,
+        Boss
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Shown over a run when it is paused; the run stays frozen until the player resumes.
+/// </summary>
+public class PauseMenu : UISingletonScreen<PauseMenu>
+{
+	protected override string m_ScreenName { get { return "PauseMenu"; } }
+
+	public override void ShowMenu()
+	{
+		base.ShowMenu();
+		Time.timeScale = 0f;
+	}
+
+	public void Callback_Resume()
+	{
+		HideMenu();
+		Time.timeScale = 1f;
+	}
+
+	protected override void BackButton()
+	{
+		Callback_Resume();
+	}
+}

@@ -1,0 +1,5 @@
+// Stands in for the Facebook SDK: the callback of an SDK call.
+namespace Facebook.Unity
+{
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+}

@@ -1,0 +1,43 @@
+// Stand-in for NGUI's TweenPosition: tweens the local (or world) position of its object.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+	public bool worldSpace = false;
+
+	public Vector3 value
+	{
+		get { return worldSpace ? transform.position : transform.localPosition; }
+		set
+		{
+			if (worldSpace)
+			{
+				transform.position = value;
+			}
+			else
+			{
+				transform.localPosition = value;
+			}
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = from * (1f - factor) + to * factor;
+	}
+
+	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+	{
+		TweenPosition lTween = UITweener.Begin<TweenPosition>(go, duration);
+		lTween.from = lTween.value;
+		lTween.to = pos;
+		if (duration <= 0f)
+		{
+			lTween.Sample(1f, true);
+			lTween.enabled = false;
+		}
+		return lTween;
+	}
+}

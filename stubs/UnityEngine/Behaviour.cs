@@ -1,0 +1,27 @@
+// Stands in for UnityEngine.Behaviour: a component that can be enabled and disabled.
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        [SerializeField]
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value)
+                    return;
+                m_Enabled = value;
+                if (this is MonoBehaviour)
+                    EngineLoop.Sync((MonoBehaviour)this);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.IsLive; }
+        }
+    }
+}

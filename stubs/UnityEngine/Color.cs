@@ -1,0 +1,127 @@
+// Stands in for UnityEngine.Color and Color32.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
+        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return gray; } }
+        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
+        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
+
+        public float this[int index]
+        {
+            get { return index == 0 ? r : index == 1 ? g : index == 2 ? b : index == 3 ? a : throw new IndexOutOfRangeException("Invalid Color index!"); }
+            set
+            {
+                if (index == 0) r = value;
+                else if (index == 1) g = value;
+                else if (index == 2) b = value;
+                else if (index == 3) a = value;
+                else throw new IndexOutOfRangeException("Invalid Color index!");
+            }
+        }
+
+        public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Color LerpUnclamped(Color a, Color b, float t)
+        {
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+        public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
+        public static Color operator *(float b, Color a) { return a * b; }
+        public static Color operator /(Color a, float b) { return new Color(a.r / b, a.g / b, a.b / b, a.a / b); }
+        public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
+        public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
+
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float lMax = rgbColor.maxColorComponent;
+            float lMin = Mathf.Min(Mathf.Min(rgbColor.r, rgbColor.g), rgbColor.b);
+            float lDelta = lMax - lMin;
+            V = lMax;
+            S = lMax > 0f ? lDelta / lMax : 0f;
+            if (lDelta <= 0f)
+                H = 0f;
+            else if (lMax == rgbColor.r)
+                H = Mathf.Repeat((rgbColor.g - rgbColor.b) / lDelta, 6f) / 6f;
+            else if (lMax == rgbColor.g)
+                H = ((rgbColor.b - rgbColor.r) / lDelta + 2f) / 6f;
+            else
+                H = ((rgbColor.r - rgbColor.g) / lDelta + 4f) / 6f;
+        }
+
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            float lH = Mathf.Repeat(H, 1f) * 6f;
+            int lSector = Mathf.FloorToInt(lH) % 6;
+            float lF = lH - Mathf.Floor(lH);
+            float lP = V * (1f - S), lQ = V * (1f - S * lF), lT = V * (1f - S * (1f - lF));
+            switch (lSector)
+            {
+                case 0: return new Color(V, lT, lP);
+                case 1: return new Color(lQ, V, lP);
+                case 2: return new Color(lP, V, lT);
+                case 3: return new Color(lP, lQ, V);
+                case 4: return new Color(lT, lP, V);
+                default: return new Color(V, lP, lQ);
+            }
+        }
+
+        public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
+        public override bool Equals(object other) { return other is Color && Equals((Color)other); }
+        public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+
+        public override string ToString()
+        {
+            CultureInfo lCulture = CultureInfo.InvariantCulture;
+            return "RGBA(" + r.ToString("F3", lCulture) + ", " + g.ToString("F3", lCulture) + ", " + b.ToString("F3", lCulture) + ", " + a.ToString("F3", lCulture) + ")";
+        }
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        static byte ToByte(float pValue) { return (byte)Mathf.Round(Mathf.Clamp01(pValue) * 255f); }
+
+        public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+
+        public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
+    }
+}
