@@ -1,10 +1,20 @@
-// The scenes that Unity's scene files hold, built in code: scene 0 boots, scene 1 is the race.
+// The scenes that Unity's scene files hold, built in code: scene 0 boots, scene 1 is the race. Each
+// object is built inactive, its inspector data is read from Resources/ and its scene references are
+// set, and then the roots wake together, as a loaded scene does.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using BrivaRo.FFBundleManager;
+using BrivaRo.Store;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
+    const BindingFlags kFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    static List<GameObject> s_Roots;
+
     public static void Register()
     {
         SceneManager.RegisterScene(0, BuildBoot);
@@ -18,5 +28,162 @@ public static class Scenes
 
     static void BuildRace()
     {
+        s_Roots = new List<GameObject>();
+
+        // Managers
+        GameController lGame = Root<GameController>();
+        Load(Get(lGame, "_themePackageSet"), "Themes/GameThemePackageSet");
+        EndlessTrackControllerData lTrackData = (EndlessTrackControllerData)Get(lGame, "endlessTrackControllerData");
+        Load(lTrackData, "Track/EndlessTrackControllerData");
+        Load(lTrackData.timeSpeedCurve, "Track/SpeedTimeCurve");
+        Load(lTrackData.endlessStateData, "Track/EndlessStateData");
+        Load(lTrackData.themeTransitionStateData, "Track/ThemeSelectStateData");
+        Load(lTrackData.themeLoadStateData, "Track/ThemeLoadStateData");
+        Load(lTrackData.bossExitStateData, "Track/BossExitStateData");
+        Root<User>();
+        Root<AssetBundleManager>();
+        Root<ThemeManager>();
+        Root<IAPManager>();
+        Root<LocalisationManager>();
+        Root<HintManager>();
+        Root<BadgeManager>();
+        Root<HTR2GlobalConfig>();
+        Root<MessageScreens.MessageManager>();
+        Root<ToastManager>();
+        Root<PerformanceDetector>();
+        Root<MusicBehaviour>();
+        Load(Root<EffectsManager>(), "Runner/EffectsManager");
+        Load(Root<CutsceneManager>(), "Runner/CutsceneManager");
+        Load(Root<PickupManager>(), "Runner/Pickups");
+        Load(Root<PlaceholderPickupMgr>(), "Runner/PlaceholderPickupMgr");
+        Load(Root<MissionManager>(), "Runner/MissionManager");
+        Root<TrackTintMgr>();
+        Root<SwipeInterpreter>();
+        Root<CharacterManager>();
+        Root<ChallengeManager>();
+        Root<LetterPickupManager>();
+        Root<Discounts.DiscountManager>();
+        MiderelController lRunner = Root<MiderelController>();
+        CameraController lCamera = Root<CameraController>();
+        Set(lGame, "introController", Root<IntroController>());
+        Load(Root<Scylla>(), "Track/ScyllaTracks");
+        Root<FollowManager>();
+        Root<OutfitPowerManager>();
+        Load(Root<BoostPickupController>(), "Scene/BoostPickupController");
+        Root<CraftedPickupController>();
+        Root<CoinController>();
+        Root<StatsController>();
+        Root<GarbageCollector>();
+        Root<FFWindowManager>();
+        Root<SpriteStreamer>();
+        Root<MiderelNotificationMgr>();
+        Root<MiderelFacebookMgr>();
+        Root<MiderelAdverts>();
+        Root<UIConnectivityBridge>();
+        Load(Root<MysteryBox.MysteryBoxManager>(), "Scene/MysteryBoxManager");
+        Root<WeeklyHunt.WeeklyHuntMgr>();
+        Load(Root<MiderelCraftingManager>(), "Crafting/MiderelCraftingManager");
+        Load(Root<Tokens.TokenMgr>(), "Crafting/TokenMgr");
+        TrolleyGame lTrolley = (TrolleyGame)Get(Root<TrolleyManager>(), "m_TrolleyPrefab");
+        Transform lFloor = (Transform)Get(lTrolley, "m_TrolleyFloorTransform");
+        foreach (string lSpark in new string[] { "SparksLF", "SparksRF", "SparksLB", "SparksRB" })
+        {
+            Part<ParticleSystem>(lFloor, "WheelSparks/" + lSpark);
+        }
+
+        // The UI root and its screens, each inactive until shown
+        GameObject lUIRoot = Root<UIRoot>().gameObject;
+        UI lUI = Child<UI>(lUIRoot.transform, true);
+        Transform lUITransform = lUI.transform;
+        Child<UIPanel>(lUITransform, true, "Fade");
+        Child<UISprite>(lUITransform, true, "ManagedSprite Fade").gameObject.AddComponent<TweenAlpha>();
+        Toaster lToaster = Child<Toaster>(Child<UIPanel>(lUITransform, true, "ToastMessage").transform, true);
+        Part<TweenScale>(lToaster.transform, "Tween").transform.SetAsFirstSibling();
+        lUI.m_MainFade = Child<ScreenFade>(lUITransform, true);
+        Child<LoadingScreen>(lUITransform);
+        Child<MainMenuScreen>(lUITransform);
+        Child<HUDEndlessPage>(lUITransform);
+        Child<PauseMenu>(lUITransform);
+
+        foreach (GameObject lRoot in s_Roots)
+        {
+            lRoot.SetActive(true);
+        }
+        s_Roots = null;
+    }
+
+    /// <summary>
+    /// A scene root holding one component, woken with the others at the end of the build.
+    /// </summary>
+    static T Root<T>() where T : Component
+    {
+        GameObject lObject = new GameObject(typeof(T).Name);
+        lObject.SetActive(false);
+        s_Roots.Add(lObject);
+        return lObject.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A child object holding one component, active or (a screen) inactive until shown.
+    /// </summary>
+    static T Child<T>(Transform pParent, bool pActive = false, string pName = null) where T : Component
+    {
+        GameObject lObject = new GameObject(pName ?? typeof(T).Name);
+        lObject.SetActive(pActive);
+        lObject.transform.SetParent(pParent, false);
+        return lObject.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Inspector data: the JSON file under Resources/ overwrites the object's serialized fields.
+    /// </summary>
+    static T Load<T>(T pTarget, string pPath)
+    {
+        JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>(pPath).text, pTarget);
+        return pTarget;
+    }
+
+    /// <summary>
+    /// Prefab content: the object at the path under pParent (made where missing) with a T on it.
+    /// </summary>
+    static T Part<T>(Transform pParent, string pPath) where T : Component
+    {
+        foreach (string lName in pPath.Split('/'))
+        {
+            Transform lChild = pParent.Find(lName);
+            if (lChild == null)
+            {
+                lChild = new GameObject(lName).transform;
+                lChild.SetParent(pParent, false);
+            }
+            pParent = lChild;
+        }
+        return pParent.GetComponent<T>() ?? pParent.gameObject.AddComponent<T>();
+    }
+
+    static object Get(object pOwner, string pField)
+    {
+        return Field(pOwner, pField).GetValue(pOwner);
+    }
+
+    /// <summary>
+    /// A scene reference, as the scene file holds it for a serialized field.
+    /// </summary>
+    static void Set(object pOwner, string pField, object pValue)
+    {
+        Field(pOwner, pField).SetValue(pOwner, pValue);
+    }
+
+    static FieldInfo Field(object pOwner, string pField)
+    {
+        for (Type lType = pOwner.GetType(); lType != null; lType = lType.BaseType)
+        {
+            FieldInfo lField = lType.GetField(pField, kFields | BindingFlags.DeclaredOnly);
+            if (lField != null)
+            {
+                return lField;
+            }
+        }
+        throw new MissingFieldException(pOwner.GetType().Name, pField);
     }
 }

@@ -289,6 +289,10 @@ public class FxMath
 
     static public int Atan( int F )
     {
+        // Past one, F * F overflows for large F, so atan(x) = +-PI/2 - atan(1/x) is used there.
+        if ( F > FxMath.One || F < -FxMath.One ) {
+            return ( F > 0 ? FxMath.PI_Half : -FxMath.PI_Half ) - Atan( FxMath.Div( FxMath.One, F ) );
+        }
         // Uses atan(x) = asin(x / sqrt(1 + x*x)), which keeps the Asin argument near -One..One.
         return Asin( FxMath.Div( F, Sqrt( FxMath.One + FxMath.Mul( F, F ) ) ) ); // * This usefull formula ATan(x) = ASin(x/sqyrt(1+x*x))
     }

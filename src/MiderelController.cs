@@ -611,6 +611,9 @@ public class MiderelController : SingletonMonoBehaviour<MiderelController>
         m_DuckTimeLeft = 0.0f;
         UpdateCollider();
 
+        m_SaveMePending = true;
+        UISingletonScreen<DeathCutsceneScreen>.Instance.ShowMenu();
+
         if (SingletonMonoBehaviour<GameController>.Instance.state == GameController.State.Boss)
         {
             SingletonMonoBehaviour<Scylla>.Instance.PlayerDamaged();
@@ -619,9 +622,6 @@ public class MiderelController : SingletonMonoBehaviour<MiderelController>
         {
             SingletonMonoBehaviour<GameController>.Instance.Death();
         }
-
-        UISingletonScreen<DeathCutsceneScreen>.Instance.ShowMenu();
-        m_SaveMePending = true;
     }
 
     private void UpdateSaveMePending()

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Drives the game as the start does: the same scenes, the same commands, frames of game time. Each
+/// test gets its own data folder and a clean engine.
+/// </summary>
+public abstract class StartTest : IDisposable
+{
+    /// <summary>
+    /// What the game logged and the commands printed.
+    /// </summary>
+    protected readonly StringWriter m_Out = new StringWriter();
+    readonly TextWriter m_ConsoleOut = Console.Out;
+    protected Commands m_Commands;
+    protected readonly string m_DataDir;
+
+    protected StartTest()
+    {
+        m_DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(m_DataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_DataDir);
+        Console.SetOut(m_Out);
+        EngineLoop.Reset();
+        m_Commands = new Commands(m_Out);
+    }
+
+    /// <summary>
+    /// Boots from scene 0 and waits until the main menu shows.
+    /// </summary>
+    protected void Boot()
+    {
+        m_Commands.Boot();
+        for (int i = 0; i < 600 && (GameController.Instance == null || GameController.Instance.state != GameController.State.MainMenu); i++)
+        {
+            m_Commands.Step(1);
+        }
+        Assert.Equal(GameController.State.MainMenu, GameController.Instance.state);
+        m_Commands.Step(2);
+    }
+
+    /// <summary>
+    /// Ends this run of the game as the quit command does and boots it again on the same data.
+    /// </summary>
+    protected void Restart()
+    {
+        Run("quit");
+        EngineLoop.Reset();
+        m_Commands = new Commands(m_Out);
+        Boot();
+    }
+
+    protected void Run(params string[] pLines)
+    {
+        foreach (string lLine in pLines)
+        {
+            m_Commands.Run(lLine);
+        }
+    }
+
+    /// <summary>
+    /// What the screen command prints now.
+    /// </summary>
+    protected string Screen()
+    {
+        StringWriter lOut = new StringWriter();
+        new Commands(lOut).Run("screen");
+        return lOut.ToString();
+    }
+
+    /// <summary>
+    /// A serialized or private field, as the inspector shows it.
+    /// </summary>
+    protected static T Field<T>(object pOwner, string pName)
+    {
+        for (Type lType = pOwner.GetType(); lType != null; lType = lType.BaseType)
+        {
+            System.Reflection.FieldInfo lField = lType.GetField(pName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (lField != null)
+            {
+                return (T)lField.GetValue(pOwner);
+            }
+        }
+        throw new MissingFieldException(pOwner.GetType().Name, pName);
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Console.SetOut(m_ConsoleOut);
+        try
+        {
+            Directory.Delete(m_DataDir, true);
+        }
+        catch (IOException)
+        {
+        }
+    }
+}
