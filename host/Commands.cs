@@ -85,7 +85,7 @@ public class Commands
     }
 
     /// <summary>
-    /// As a prefab's UIButton.onClick would: an EventDelegate on the active object of the type.
+    /// As a prefab's UIButton.onClick would: an EventDelegate on the object of the type.
     /// </summary>
     void Press(string pHandler, string pArg)
     {
@@ -93,7 +93,10 @@ public class Commands
         string lTypeName = pHandler.Substring(0, lDot);
         Type lType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
             .FirstOrDefault(t => t.Name == lTypeName || t.FullName == lTypeName);
-        MonoBehaviour lTarget = lType == null ? null : UnityEngine.Object.FindObjectOfType(lType) as MonoBehaviour;
+        // The button's target: the live object of the type, else the scene's inactive one (a screen
+        // not shown yet).
+        MonoBehaviour lTarget = lType == null ? null : (UnityEngine.Object.FindObjectOfType(lType)
+            ?? Resources.FindObjectsOfTypeAll(lType).FirstOrDefault()) as MonoBehaviour;
         if (lTarget == null)
         {
             m_Out.WriteLine("press: no active " + lTypeName);

@@ -9,7 +9,7 @@ using BrivaRo.Store;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class Scenes
+public static partial class Scenes
 {
     const BindingFlags kFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -30,7 +30,6 @@ public static class Scenes
     {
         s_Roots = new List<GameObject>();
 
-        // Managers
         GameController lGame = Root<GameController>();
         Load(Get(lGame, "_themePackageSet"), "Themes/GameThemePackageSet");
         EndlessTrackControllerData lTrackData = (EndlessTrackControllerData)Get(lGame, "endlessTrackControllerData");
@@ -43,67 +42,33 @@ public static class Scenes
         Root<User>();
         Root<AssetBundleManager>();
         Root<ThemeManager>();
-        Root<IAPManager>();
         Root<LocalisationManager>();
         Root<HintManager>();
         Root<BadgeManager>();
         Root<HTR2GlobalConfig>();
         Root<MessageScreens.MessageManager>();
-        Root<ToastManager>();
         Root<PerformanceDetector>();
         Root<MusicBehaviour>();
-        Load(Root<EffectsManager>(), "Runner/EffectsManager");
-        Load(Root<CutsceneManager>(), "Runner/CutsceneManager");
-        Load(Root<PickupManager>(), "Runner/Pickups");
-        Load(Root<PlaceholderPickupMgr>(), "Runner/PlaceholderPickupMgr");
-        Load(Root<MissionManager>(), "Runner/MissionManager");
-        Root<TrackTintMgr>();
-        Root<SwipeInterpreter>();
-        Root<CharacterManager>();
-        Root<ChallengeManager>();
-        Root<LetterPickupManager>();
-        Root<Discounts.DiscountManager>();
-        MiderelController lRunner = Root<MiderelController>();
-        CameraController lCamera = Root<CameraController>();
-        Set(lGame, "introController", Root<IntroController>());
-        Load(Root<Scylla>(), "Track/ScyllaTracks");
-        Root<FollowManager>();
-        Root<OutfitPowerManager>();
-        Load(Root<BoostPickupController>(), "Scene/BoostPickupController");
-        Root<CraftedPickupController>();
-        Root<CoinController>();
-        Root<StatsController>();
         Root<GarbageCollector>();
         Root<FFWindowManager>();
         Root<SpriteStreamer>();
-        Root<MiderelNotificationMgr>();
-        Root<MiderelFacebookMgr>();
-        Root<MiderelAdverts>();
-        Root<UIConnectivityBridge>();
-        Load(Root<MysteryBox.MysteryBoxManager>(), "Scene/MysteryBoxManager");
-        Root<WeeklyHunt.WeeklyHuntMgr>();
-        Load(Root<MiderelCraftingManager>(), "Crafting/MiderelCraftingManager");
-        Load(Root<Tokens.TokenMgr>(), "Crafting/TokenMgr");
-        TrolleyGame lTrolley = (TrolleyGame)Get(Root<TrolleyManager>(), "m_TrolleyPrefab");
-        Transform lFloor = (Transform)Get(lTrolley, "m_TrolleyFloorTransform");
-        foreach (string lSpark in new string[] { "SparksLF", "SparksRF", "SparksLB", "SparksRB" })
-        {
-            Part<ParticleSystem>(lFloor, "WheelSparks/" + lSpark);
-        }
 
-        // The UI root and its screens, each inactive until shown
+        // The UI root; the screens under it stay inactive until shown
         GameObject lUIRoot = Root<UIRoot>().gameObject;
         UI lUI = Child<UI>(lUIRoot.transform, true);
         Transform lUITransform = lUI.transform;
         Child<UIPanel>(lUITransform, true, "Fade");
         Child<UISprite>(lUITransform, true, "ManagedSprite Fade").gameObject.AddComponent<TweenAlpha>();
-        Toaster lToaster = Child<Toaster>(Child<UIPanel>(lUITransform, true, "ToastMessage").transform, true);
-        Part<TweenScale>(lToaster.transform, "Tween").transform.SetAsFirstSibling();
         lUI.m_MainFade = Child<ScreenFade>(lUITransform, true);
         Child<LoadingScreen>(lUITransform);
         Child<MainMenuScreen>(lUITransform);
-        Child<HUDEndlessPage>(lUITransform);
-        Child<PauseMenu>(lUITransform);
+
+        BuildRun(lGame, lUI);
+        BuildBoss(lGame, lUI);
+        BuildStore(lGame, lUI);
+        BuildFront(lGame, lUI);
+        BuildCrafting(lGame, lUI);
+        BuildSystem(lGame, lUI);
 
         foreach (GameObject lRoot in s_Roots)
         {
