@@ -53,7 +53,14 @@ public class Commands
                 Wait(float.Parse(lWords[1], System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "press":
-                Press(lWords[1], lWords.Length > 2 ? string.Join(" ", lWords.Skip(2)) : null);
+                if (lWords[1].Contains("."))
+                {
+                    Press(lWords[1], lWords.Length > 2 ? string.Join(" ", lWords.Skip(2)) : null);
+                }
+                else
+                {
+                    PressWidget(string.Join(" ", lWords.Skip(1)));
+                }
                 break;
             case "tap":
                 Touch(TouchPhase.Began, Vector2.zero);
@@ -112,6 +119,25 @@ public class Commands
                 : Convert.ChangeType(pArg, lExpected, System.Globalization.CultureInfo.InvariantCulture);
         }
         lDelegate.Execute();
+        Step(1);
+    }
+
+    /// <summary>
+    /// A button that runs no named handler (a list's item, a tile): the live widget at the object
+    /// path gets NGUI's OnClick, as the UI camera sends it on a tap.
+    /// </summary>
+    void PressWidget(string pPath)
+    {
+        string[] lParts = pPath.Split(new char[] { '/' }, 2);
+        GameObject lObject = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == lParts[0]);
+        Transform lWidget = lObject == null ? null : lParts.Length > 1 ? lObject.transform.Find(lParts[1]) : lObject.transform;
+        if (lWidget == null)
+        {
+            m_Out.WriteLine("press: no active " + pPath);
+            return;
+        }
+        lWidget.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         Step(1);
     }
 
