@@ -12,7 +12,7 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
     private string[] m_CharacterNames = new string[] { "Miderel", "Lina" };
     [Tooltip("Outfit worn by each character when none is saved, by eAvatar index")]
     [SerializeField]
-    private string[] m_DefaultOutfits = new string[] { "Miderel", "Lina" };
+    private string[] m_DefaultOutfits = new string[] { "hugocharacter_miderel_outfit", "hugolinacharacter_hugolina_outfit" };
     [SerializeField]
     private Camera m_DisplayCamera;
     [SerializeField]

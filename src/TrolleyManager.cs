@@ -22,7 +22,7 @@ public class TrolleyManager : SingletonMonoBehaviour<TrolleyManager>
     [SerializeField]
     private TrolleyGame m_TrolleyPrefab;
     [SerializeField]
-    private string m_DefaultTrolley = "trolley";
+    private string m_DefaultTrolley = "basic_cart";
 
     private TrolleyGame m_TrolleyHandler;
 
