@@ -7,22 +7,6 @@ using Xunit;
 /// </summary>
 public class FrontTests : StartTest
 {
-    /// <summary>
-    /// A tap on a named widget (a path below it for a child), as NGUI's camera sends it the
-    /// OnClick message: the click command asked of the start.
-    /// </summary>
-    void Click(string pPath)
-    {
-        string[] lParts = pPath.Split(new char[] { '/' }, 2);
-        GameObject lObject = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).First(g => g.name == lParts[0] && g.activeInHierarchy);
-        if (lParts.Length > 1)
-        {
-            lObject = lObject.transform.Find(lParts[1]).gameObject;
-        }
-        lObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-        m_Commands.Step(1);
-    }
-
     static int Setting(string pKey)
     {
         int lValue;
@@ -63,7 +47,7 @@ public class FrontTests : StartTest
         Assert.Equal("hugocharacter_miderel_outfit", Previewed());
         Assert.Contains("GearName: Miderel", Screen());
 
-        Click("Outfit_1000802");
+        Run("press Outfit_1000802");
         Run("wait 2");
         Assert.Equal("hugocharacter_adventurer_outfit", Previewed());
         Assert.Contains("Label Cost: 5000", Screen());
@@ -88,7 +72,7 @@ public class FrontTests : StartTest
         Assert.Equal(new[] { "Trolley_1000901", "Trolley_1000902", "Trolley_1000903", "Trolley_1000904" }, Screen_Character.m_ItemGrid.Cast<Transform>().Select(t => t.name));
         Assert.Contains("GearName: Basic Cart", Screen());
 
-        Click("Trolley_1000903");
+        Run("press Trolley_1000903");
         Run("wait 2", "press Character.Item_BuyCallback");
         Assert.Equal(10, Setting("Currency_Gems"));
         Assert.Contains("GearName: Hard Rock Cart", Screen());
@@ -105,22 +89,22 @@ public class FrontTests : StartTest
     {
         Boot();
         Run("press Character.ShowOutfitScreen", "wait 2");
-        Click("Outfit_1000803");
+        Run("press Outfit_1000803");
         Run("wait 2");
         Assert.Equal("hugocharacter_agent_outfit", Previewed());
 
         // A token item shows the tokens owned against its cost, and the tokens' tutorial once.
-        Click("Outfit_1000804");
+        Run("press Outfit_1000804");
         Run("wait 2");
         Assert.Contains("Label Tokens: 0/20", Screen());
         Assert.Same(Field<TokenTutorial>(Screen_Character, "m_TokenTutorialPopup"), UIScreen.TopScreen);
         Run("press TokenTutorial.CloseMenu");
-        Click("Outfit_1000805");
+        Run("press Outfit_1000805");
         Run("wait 2");
         Assert.True(Screen_Character.GetButton("ManagedButton FacebookItem").gameObject.activeSelf);
         Run("press Character.FacebookLoginCallback", "wait 1");
         Assert.False(User.Instance.CheckPurchase(1000805));
-        Click("Outfit_1000804");
+        Run("press Outfit_1000804");
         Run("wait 2");
         Assert.Same(Screen_Character, UIScreen.TopScreen);
 
@@ -141,7 +125,7 @@ public class FrontTests : StartTest
         Assert.Equal(3, lScreen.Split('\n').Count(l => l.Contains("m_SoftCurrencyCostLabel: 1000")));
         Assert.True(ThemeTile("Forest").Find("Selected").gameObject.activeSelf);
 
-        Click("Desert/Available/Button");
+        Run("press Desert/Available/Button");
         Assert.Same(ThemeLoadingScreen.Instance, UIScreen.TopScreen);
         Run("press ThemeLoadingScreen.OnOkayPressed", "wait 3");
         Assert.Equal(500, Setting("Currency_Coins"));
@@ -169,10 +153,10 @@ public class FrontTests : StartTest
         Assert.True(ThemeTile("Desert Storm").Find("AvailableDiscounted").gameObject.activeSelf);
 
         // Back closes the loading screen before paying, and is ignored while the theme loads.
-        Click("Desert Storm/AvailableDiscounted/Button");
+        Run("press Desert Storm/AvailableDiscounted/Button");
         Run("key Escape");
         Assert.Same(UISingletonScreen<ThemeSelectScreen>.Instance, UIScreen.TopScreen);
-        Click("Desert Storm/AvailableDiscounted/Button");
+        Run("press Desert Storm/AvailableDiscounted/Button");
         Run("press ThemeLoadingScreen.OnOkayPressed", "key Escape");
         Assert.Equal(0, Setting("Currency_Coins"));
         Assert.Same(ThemeLoadingScreen.Instance, UIScreen.TopScreen);
