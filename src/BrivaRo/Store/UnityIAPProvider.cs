@@ -220,6 +220,10 @@ namespace BrivaRo.Store
             else
             {
                 Debug.Log("No explicit process required for restoring purchases on this platform.");
+                if (completeCallback != null)
+                {
+                    completeCallback(true);
+                }
             }
         }
 
