@@ -45,7 +45,7 @@ public static partial class Scenes
             Part<Transform>(lDay, "Collected");
             Part<Transform>(lDay, "Active");
             Part<Transform>(lDay, "Inactive");
-            PriceLabel(lDay, "Reward");
+            Part<PriceRewardLabel>(lDay, "Reward");
         }
     }
 
@@ -58,14 +58,14 @@ public static partial class Scenes
         StoreItemTile lTile = Resources.Load<StoreItemTile>("Shop/StoreItemTile");
 
         ExpandableLayout lExpandable = Part<ExpandableLayout>(lTile.transform, "Expandable");
-        Set(lExpandable, "m_Cost", PriceLabel(lExpandable.transform, "Cost"));
+        Set(lExpandable, "m_Cost", Part<PriceRewardLabel>(lExpandable.transform, "Cost"));
         BuyButton(lTile, (GameObject)Get(lExpandable, "m_PrimaryButton"));
         Set(lTile, "m_ExpandableGroup", lExpandable);
 
         foreach (string lName in new[] { "m_NonExpandableGroupNormal", "m_NonExpandableGroupSale", "m_NonExpandableBoostIAP" })
         {
             NonExpandableLayout lLayout = Part<NonExpandableLayout>(lTile.transform, lName);
-            Set(lLayout, "m_PriceRewardLabel", PriceLabel(lLayout.transform, "Price"));
+            Set(lLayout, "m_PriceRewardLabel", Part<PriceRewardLabel>(lLayout.transform, "Price"));
             Group(lLayout, "m_TitledGroup", "m_TitledStoreIcon", "m_TitleLabel", "m_TitledDescriptionLabel", "m_TitledBonusLabel");
             Group(lLayout, "m_UntitledGroup", "m_StoreIcon", "m_DescriptionLabel");
             BuyButton(lTile, (GameObject)Get(lLayout, "m_SingleButton"));
@@ -73,7 +73,7 @@ public static partial class Scenes
         }
 
         StretchingLayout lStretching = Part<StretchingLayout>(lTile.transform, "Stretching");
-        Set(lStretching, "m_PriceLabel", PriceLabel(lStretching.transform, "Price"));
+        Set(lStretching, "m_PriceLabel", Part<PriceRewardLabel>(lStretching.transform, "Price"));
         BuyButton(lTile, ((UIButton)Get(lStretching, "m_BuyButton")).gameObject);
         Set(lTile, "m_StretchingLayout", lStretching);
         return lTile;
@@ -89,11 +89,6 @@ public static partial class Scenes
         {
             ((Component)Get(pOwner, lWidget)).transform.SetParent(lGroup, false);
         }
-    }
-
-    static PriceRewardLabel PriceLabel(Transform pParent, string pName)
-    {
-        return Part<PriceRewardLabel>(pParent, pName);
     }
 
     static void BuyButton(StoreItemTile pTile, GameObject pButtonRoot)
