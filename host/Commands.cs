@@ -98,7 +98,8 @@ public class Commands
     {
         int lDot = pHandler.LastIndexOf('.');
         string lTypeName = pHandler.Substring(0, lDot);
-        Type lType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+        // The game's own type first: a library may have a type of the same name.
+        Type lType = new[] { typeof(GameController).Assembly, typeof(EventDelegate).Assembly }.SelectMany(a => a.GetTypes())
             .FirstOrDefault(t => t.Name == lTypeName || t.FullName == lTypeName);
         // The button's target: the live object of the type, else the scene's inactive one (a screen
         // not shown yet).

@@ -26,7 +26,19 @@ public abstract class StartTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_DataDir);
         Console.SetOut(m_Out);
         EngineLoop.Reset();
+        FreshProcess();
         m_Commands = new Commands(m_Out);
+    }
+
+    /// <summary>
+    /// What a new process of the game starts with: the static parts that outlive a scene as
+    /// first loaded.
+    /// </summary>
+    static void FreshProcess()
+    {
+        typeof(StoreManager).GetProperty("Instance").SetValue(null, new StoreManager());
+        BrivaRo.Store.UnityIAPProvider.UnityPurchasingInitialised = false;
+        typeof(ShopBaseSingleton<ShopMain>).GetField("m_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>
@@ -50,6 +62,7 @@ public abstract class StartTest : IDisposable
     {
         Run("quit");
         EngineLoop.Reset();
+        FreshProcess();
         m_Commands = new Commands(m_Out);
         Boot();
     }

@@ -17,30 +17,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class StoreTests : StartTest
 {
-    public StoreTests()
-    {
-        FreshProcess();
-    }
-
-    /// <summary>
-    /// What a new process starts with: the store's static parts as first loaded.
-    /// </summary>
-    static void FreshProcess()
-    {
-        typeof(StoreManager).GetProperty("Instance").SetValue(null, new StoreManager());
-        UnityIAPProvider.UnityPurchasingInitialised = false;
-        typeof(ShopBaseSingleton<ShopMain>).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
-    void RestartAsNewProcess()
-    {
-        Run("quit");
-        EngineLoop.Reset();
-        FreshProcess();
-        m_Commands = new Commands(m_Out);
-        Boot();
-    }
-
     static User Player { get { return SingletonMonoBehaviour<User>.Instance; } }
 
     static int Setting(string pKey)
@@ -86,7 +62,7 @@ public class StoreTests : StartTest
         Player.SetSettingCloud("TutorialComplete", true);
         Player.SetSetting("DiscountPopup.LastShown", pDiscountPopupSeen ? "LaunchPromotion" : "");
         SaveGroup(pGroup);
-        RestartAsNewProcess();
+        Restart();
     }
 
     static void SaveGroup(int pGroup)
@@ -173,7 +149,7 @@ public class StoreTests : StartTest
         string lShown = Screen();
         Assert.True(lShown.Contains("m_ItemName: Store_coinspack1b") || lShown.Contains("m_ItemName: Store_gemspack1b"), lShown);
         Run("key Escape");
-        RestartAsNewProcess();
+        Restart();
         Assert.Null(Object.FindObjectOfType<DiscountPopup>());
     }
 
@@ -189,7 +165,7 @@ public class StoreTests : StartTest
         Assert.Contains("\"TestIndex\":" + lPromotion.ABTestIndex, lSaved);
 
         SaveGroup(0);
-        RestartAsNewProcess();
+        Restart();
         Assert.True(Item("coinspack1").IsHidden() && Item("gemspack1").IsHidden());
         Assert.False(Item("coinspack1b").IsHidden() || Item("gemspack1b").IsHidden());
         Assert.Equal(1000, ((CoinPackage)Item("BoostScore").Costs[0]).decryptedCoins);
@@ -197,7 +173,7 @@ public class StoreTests : StartTest
         Assert.Contains("coinspack1b", TileNames());
 
         SaveGroup(1);
-        RestartAsNewProcess();
+        Restart();
         Assert.False(Item("coinspack1").IsHidden());
         Assert.True(Item("coinspack1b").IsHidden());
         Assert.True(Item("BoostScore").IsDiscounted);
