@@ -27,6 +27,8 @@ namespace BrivaRo.Crafting
         private RecipeBook m_Recipes = new RecipeBook(new CraftingRecipe[0]);
         private List<PendingCraftable> m_PendingCraftables = new List<PendingCraftable>();
         private IPlayerPrefsAdaptor m_Prefs;
+        private DateTime m_ClockStart;
+        private float m_ClockStartTime;
 
         public event Action OnInventoryModified;
 
@@ -61,6 +63,8 @@ namespace BrivaRo.Crafting
         {
             m_Craftables = pCraftables;
             m_Prefs = pPrefs;
+            m_ClockStart = DateTime.UtcNow;
+            m_ClockStartTime = Time.realtimeSinceStartup;
             List<Craftable> lIngredients = new List<Craftable>();
             for (int i = 0; i < pRecipes.Length; i++)
             {
@@ -78,6 +82,15 @@ namespace BrivaRo.Crafting
             }
             m_Ingredients = lIngredients.ToArray();
             m_Recipes = new RecipeBook(pRecipes);
+        }
+
+        /// <summary>
+        /// The clock crafts are timed by: the wall clock when the manager woke plus the engine's
+        /// real time since.
+        /// </summary>
+        protected DateTime UtcNow
+        {
+            get { return m_ClockStart.AddSeconds(Time.realtimeSinceStartup - m_ClockStartTime); }
         }
 
         protected virtual void Start()
@@ -184,7 +197,7 @@ namespace BrivaRo.Crafting
                     lPending.Ingredients.Add(new PendingCraftable.Ingredient { CraftableName = pIngredients[i].Type.Identifier });
                 }
             }
-            DateTime lNow = DateTime.UtcNow;
+            DateTime lNow = UtcNow;
             lPending.StartTime = lNow.Ticks;
             lPending.EndTime = lNow.AddSeconds(lLookup.Recipe.CraftingTimeSeconds).Ticks;
             m_PendingCraftables.Add(lPending);
@@ -200,13 +213,13 @@ namespace BrivaRo.Crafting
         /// </summary>
         public TimeSpan GetPendingTimeRemaining(PendingCraftable pPending)
         {
-            TimeSpan lRemaining = TimeSpan.FromTicks(pPending.EndTime - DateTime.UtcNow.Ticks);
+            TimeSpan lRemaining = TimeSpan.FromTicks(pPending.EndTime - UtcNow.Ticks);
             return lRemaining > TimeSpan.Zero ? lRemaining : TimeSpan.Zero;
         }
 
         public void CompletePendingTime(PendingCraftable pPending)
         {
-            pPending.EndTime = DateTime.UtcNow.Ticks;
+            pPending.EndTime = UtcNow.Ticks;
             SavePendingCraftables();
         }
 

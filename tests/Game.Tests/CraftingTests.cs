@@ -1,0 +1,249 @@
+using BrivaRo.Crafting;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J19 and J20: the crafting page, its tutorial, timed crafts, the recipe book and crafted tokens.
+/// </summary>
+public class CraftingTests : StartTest
+{
+    static MiderelCraftingManager Manager
+    {
+        get { return MiderelCraftingManager.Instance; }
+    }
+
+    static int Count(string pCraftable)
+    {
+        return Manager.GetCraftableInventoryCount(Manager.FindCraftable(pCraftable));
+    }
+
+    /// <summary>
+    /// As NGUI turns a drag: the item on the named object is picked up, the pointer moves over the
+    /// named target (through the camera that draws it) and the item is released there.
+    /// </summary>
+    void Drag(string pItem, string pTarget)
+    {
+        UIDragDropItem lItem = GameObject.Find(pItem).GetComponent<UIDragDropItem>();
+        GameObject lTarget = GameObject.Find(pTarget);
+        Camera lCamera = null;
+        foreach (Camera lEach in Camera.allCameras)
+        {
+            if ((lEach.cullingMask & (1 << lTarget.layer)) != 0 && (lCamera == null || lEach.depth > lCamera.depth))
+            {
+                lCamera = lEach;
+            }
+        }
+        lItem.StartDragging();
+        m_Commands.Step(1);
+        Input.SimulateMouse(lCamera.WorldToScreenPoint(lTarget.transform.position), false);
+        m_Commands.Step(1);
+        lItem.StopDragging(lTarget);
+        m_Commands.Step(1);
+    }
+
+    /// <summary>
+    /// press Message.OkButtonCallback: the test run also loads the test platform's own Message type,
+    /// which the command finds first.
+    /// </summary>
+    void PressOk()
+    {
+        UISingletonScreen<Message>.Instance.OkButtonCallback();
+        m_Commands.Step(1);
+    }
+
+    [Fact]
+    public void TutorialCraftsTheMagnetOnce()
+    {
+        // After the game's own tutorial the main menu invites the player to crafting
+        Boot();
+        User.Instance.SetSettingCloud("TutorialComplete", true);
+        Restart();
+        Run("wait 1");
+        Assert.Contains("CraftingTutorialStart", Screen());
+        Run("press CraftingTutorialPopup.OpenCrafting", "wait 1");
+        Assert.Contains("Welcome to the crafting table!", Screen());
+
+        // Two ingredients are placed for the player, the third is given to drag
+        PressOk();
+        Run("wait 2");
+        Assert.Equal(1, Count("MysticWater"));
+        Drag("Tile_MysticWater", "Slot2");
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
+        Assert.InRange(Manager.GetRemainingTime().TotalSeconds, 1, 5);
+
+        // Waiting the tutorial's five seconds completes it
+        Run("wait 6");
+        Assert.Contains("Magnet Starter is ready!", Screen());
+        Run("press CraftingSubPage.CollectButtonCallback", "wait 3");
+        Assert.True(CraftingTutorial.Instance.TutorialComplete);
+        int lMagnets;
+        User.Instance.GetSetting("CraftedPickup_StartMagnet1", out lMagnets);
+        Assert.Equal(1, lMagnets);
+        Assert.Null(Manager.NextPending);
+        Assert.Equal(300, Manager.Recipes.FindRecipeByName("StartMagnet1").Recipe.CraftingTimeSeconds);
+
+        // Once: the next start neither invites nor teaches again
+        Restart();
+        Run("wait 1");
+        Assert.DoesNotContain("CraftingTutorialStart", Screen());
+        Run("press CraftingPage.ShowMenu", "wait 1");
+        Assert.DoesNotContain("Welcome", Screen());
+    }
+
+    /// <summary>
+    /// A player who finished the tutorial and holds minerals from runs opens crafting.
+    /// </summary>
+    void OpenWithMinerals(params string[] pMinerals)
+    {
+        Boot();
+        CraftingTutorial.Instance.TutorialComplete = true;
+        foreach (string lMineral in pMinerals)
+        {
+            Manager.AddCraftableInventory(Manager.FindCraftable(lMineral), 1);
+        }
+        Run("press CraftingPage.ShowMenu", "wait 1");
+    }
+
+    [Fact]
+    public void CraftStartsTimedAndSkipsWithGemsThenCollects()
+    {
+        OpenWithMinerals("IronChunk", "SeaShell", "MysticWater", "IronChunk");
+        Assert.Contains("Count: 2", Screen());
+        Drag("Tile_IronChunk", "Slot0");
+        Drag("Tile_SeaShell", "Slot1");
+        Drag("Tile_MysticWater", "Slot2");
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
+        Assert.Contains("You discovered a new recipe: Invincibility Starter!", Screen());
+        Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
+        Assert.InRange(Manager.GetRemainingTime().TotalSeconds, 14 * 60, 15 * 60);
+        Assert.Equal(0, Count("SeaShell"));
+        Assert.Equal(1, Count("IronChunk"));
+        Assert.Contains("TimeValue: 15", Screen());
+
+        // 15 minutes round up to an hour at 2 gems
+        User.Instance.IncrementSettingCloud("Currency_Gems", 5);
+        Run("press CraftingSubPage.SkipButtonCallback", "wait 4");
+        int lGems;
+        User.Instance.GetSetting("Currency_Gems", out lGems);
+        Assert.Equal(3, lGems);
+        Assert.Contains("Invincibility Starter is ready!", Screen());
+        Run("press CraftingSubPage.CollectButtonCallback", "wait 1");
+        Assert.Null(Manager.NextPending);
+        int lStarters;
+        User.Instance.GetSetting("CraftedPickup_StartInvincibility1", out lStarters);
+        Assert.Equal(1, lStarters);
+    }
+
+    [Fact]
+    public void WrongSetFailsAndPaysCoins()
+    {
+        OpenWithMinerals("GlowingMushroom", "SeaShell", "MysticWater", "MysticWater");
+        int lCoins;
+        User.Instance.GetSetting("Currency_Coins", out lCoins);
+        Drag("Tile_GlowingMushroom", "Slot0");
+        Drag("Tile_SeaShell", "Slot1");
+        Drag("Tile_MysticWater", "Slot2");
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
+        Assert.Contains("CraftingFailedPopup", Screen());
+        Assert.Null(Manager.NextPending);
+        Assert.Equal(0, Count("SeaShell"));
+        Assert.Equal(1, Count("MysticWater"));
+
+        // Ten stars, each paying a sixteenth of the failure's coins
+        Run("press CraftingFailedPopup.HideMenu", "wait 3");
+        int lPaid;
+        User.Instance.GetSetting("Currency_Coins", out lPaid);
+        Assert.Equal(lCoins + 10 * (Manager.GoldOnCraftingFail / 16), lPaid);
+    }
+
+    [Fact]
+    public void RecipeBookListsTheRecipes()
+    {
+        OpenWithMinerals();
+        Run("press CraftingPage.RecipeTab_Callback", "wait 1");
+        string lScreen = Screen();
+        Assert.Contains("Title: Recipes", lScreen);
+        Assert.Contains("Use it in a run to start a magnet.", lScreen);
+        Assert.Contains("Use it in a run to become invincible.", lScreen);
+    }
+
+    [Fact]
+    public void CraftedTokensCountUpToTheUnlock()
+    {
+        OpenWithMinerals("SeaShell", "GlowingMushroom", "IronChunk", "SeaShell", "GlowingMushroom", "IronChunk");
+        User.Instance.IncrementSettingCloud("Token_hugocharacter_knight_outfit", 18);
+        User.Instance.IncrementSettingCloud("Currency_Gems", 10);
+        CraftToken();
+        string lScreen = Screen();
+        Assert.Contains("Crafted Knight Token!", lScreen);
+        Assert.Contains("TokenProgressLabel: 19/20", lScreen);
+        Run("press CraftedTokenPopup.HideMenu");
+
+        CraftToken();
+        lScreen = Screen();
+        Assert.Contains("TokenUnlock", lScreen);
+        Assert.Contains("TokenProgressLabel: 20/20", lScreen);
+        Assert.True(User.Instance.CheckPurchase(StoreManager.Instance.GetStoreItem("hugocharacter_knight_outfit").ItemId));
+    }
+
+    void CraftToken()
+    {
+        Drag("Tile_SeaShell", "Slot0");
+        Drag("Tile_GlowingMushroom", "Slot1");
+        Drag("Tile_IronChunk", "Slot2");
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
+        if (Screen().Contains("NewRecipeCraftedPopup"))
+        {
+            Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
+        }
+        else
+        {
+            UISingletonScreen<Message>.Instance.YesButtonCallback();
+            m_Commands.Step(1);
+        }
+        Run("press CraftingSubPage.SkipButtonCallback", "wait 4", "press CraftingSubPage.CollectButtonCallback", "wait 1");
+    }
+
+    [Fact]
+    public void IngredientsInAnyOrderMatchOneOfEachPerSlot()
+    {
+        OpenWithMinerals("IronChunk", "IronChunk", "GlowingMushroom", "SeaShell");
+        Drag("Tile_IronChunk", "Slot0");
+        Drag("Tile_IronChunk", "Slot0");
+        Drag("Tile_GlowingMushroom", "Slot1");
+        Assert.DoesNotContain("RewardCount", Screen());
+        Drag("Tile_SeaShell", "Slot2");
+        string lScreen = Screen();
+        Assert.Contains("Slot0Count: 1", lScreen);
+        Assert.Contains("RewardCount: 1", lScreen);
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2", "press NewRecipeCraftedPopup.Confirm", "wait 1");
+        Assert.Single(Manager.PendingCraftables);
+        Assert.Equal("KnightToken", Manager.NextPending.RecipeName);
+        Assert.Equal(1, Count("IronChunk"));
+        Assert.Equal(0, Count("SeaShell"));
+    }
+
+    [Fact]
+    public void PendingCraftAndInventoryOutliveARestart()
+    {
+        OpenWithMinerals("IronChunk", "GlowingMushroom", "MysticWater", "MysticWater");
+        Drag("Tile_IronChunk", "Slot0");
+        Drag("Tile_GlowingMushroom", "Slot1");
+        Drag("Tile_MysticWater", "Slot2");
+        Run("press CraftingSubPage.CraftButtonCallback", "wait 2", "press NewRecipeCraftedPopup.Confirm", "wait 1");
+
+        Restart();
+        Assert.Equal(1, Count("MysticWater"));
+        Assert.Equal(0, Count("IronChunk"));
+        Assert.Equal("StartMagnet1", Manager.NextPending.RecipeName);
+        Run("press CraftingPage.ShowMenu", "wait 1");
+        string lScreen = Screen();
+        Assert.Contains("TimeUnit: m", lScreen);
+        Assert.InRange(Manager.GetRemainingTime().TotalMinutes, 4, 6);
+
+        // The table takes no drop while the craft runs
+        Drag("Tile_MysticWater", "Slot0");
+        Assert.Equal(1, Count("MysticWater"));
+        Assert.Equal("IronChunk", ((CraftableTileBase)GameObject.Find("Slot0").GetComponent<MiderelCraftableTile3D>()).Craftable.Type.Identifier);
+    }
+}
