@@ -98,7 +98,6 @@ public static partial class Scenes
         Set(lCrafted, "m_Title", Part<UILabel>(lCrafted.transform, "TokenTitle"));
         Set(lCrafted, "m_ProgressText", Part<UILabel>(lCrafted.transform, "TokenMessage"));
         Set(lCrafted, "m_TokenProgressTile", CraftingTokenProgress(lCrafted.transform));
-        Child<TokenTutorial>(lUI);
 
         // A failed craft pays its coins through the streamer's stars (set up here unless the
         // front-end did)
@@ -109,13 +108,17 @@ public static partial class Scenes
             Load(lStreamer, "Scene/SpriteStreamer");
         }
 
-        // Crafting's end reaches the crafted pickup tutorial of the run's HUD
-        CraftedPickupHudTutorial lHudTutorial = Root<CraftedPickupHudTutorial>();
-        Set(lHudTutorial, "m_TutorialPickup", ((MiderelCraftablePickup[])Get(lManager, "m_Pickups"))[0]);
-        CraftedPickupHud lHud = lUI.GetComponentInChildren<CraftedPickupHud>(true);
-        if (lHud != null)
+        // The end of the tutorial readies the run's crafted pickup tutorial (made here unless the
+        // run's HUD made it)
+        if (s_Roots.Find(r => r.GetComponent<CraftedPickupHudTutorial>() != null) == null && lUI.GetComponentInChildren<CraftedPickupHudTutorial>(true) == null)
         {
-            Set(lHudTutorial, "m_Hud", lHud);
+            CraftedPickupHudTutorial lHudTutorial = Root<CraftedPickupHudTutorial>();
+            Set(lHudTutorial, "m_TutorialPickup", ((MiderelCraftablePickup[])Get(lManager, "m_Pickups"))[0]);
+            CraftedPickupHud lHud = lUI.GetComponentInChildren<CraftedPickupHud>(true);
+            if (lHud != null)
+            {
+                Set(lHudTutorial, "m_Hud", lHud);
+            }
         }
     }
 

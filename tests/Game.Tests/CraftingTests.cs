@@ -18,8 +18,9 @@ public class CraftingTests : StartTest
     }
 
     /// <summary>
-    /// As NGUI turns a drag: the item on the named object is picked up, the pointer moves over the
-    /// named target (through the camera that draws it) and the item is released there.
+    /// The drag command the start needs ("drag Item Target"): as NGUI turns a drag, the item on the
+    /// named object is picked up, the pointer moves over the named target (through the top camera
+    /// that draws it) and the item is released there.
     /// </summary>
     void Drag(string pItem, string pTarget)
     {
@@ -42,12 +43,19 @@ public class CraftingTests : StartTest
     }
 
     /// <summary>
-    /// press Message.OkButtonCallback: the test run also loads the test platform's own Message type,
-    /// which the command finds first.
+    /// press Message.OkButtonCallback (or Yes): the test run also loads the test platform's own
+    /// Message type, which the command finds first.
     /// </summary>
-    void PressOk()
+    void PressMessage(bool pYes)
     {
-        UISingletonScreen<Message>.Instance.OkButtonCallback();
+        if (pYes)
+        {
+            UISingletonScreen<Message>.Instance.YesButtonCallback();
+        }
+        else
+        {
+            UISingletonScreen<Message>.Instance.OkButtonCallback();
+        }
         m_Commands.Step(1);
     }
 
@@ -64,7 +72,7 @@ public class CraftingTests : StartTest
         Assert.Contains("Welcome to the crafting table!", Screen());
 
         // Two ingredients are placed for the player, the third is given to drag
-        PressOk();
+        PressMessage(false);
         Run("wait 2");
         Assert.Equal(1, Count("MysticWater"));
         Drag("Tile_MysticWater", "Slot2");
@@ -91,7 +99,8 @@ public class CraftingTests : StartTest
     }
 
     /// <summary>
-    /// A player who finished the tutorial and holds minerals from runs opens crafting.
+    /// A player who finished the tutorial and picked minerals up in runs (as CraftingMineralPickup
+    /// adds them) opens crafting.
     /// </summary>
     void OpenWithMinerals(params string[] pMinerals)
     {
@@ -174,12 +183,18 @@ public class CraftingTests : StartTest
         User.Instance.IncrementSettingCloud("Token_hugocharacter_knight_outfit", 18);
         User.Instance.IncrementSettingCloud("Currency_Gems", 10);
         CraftToken();
+        Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
+        CollectToken();
         string lScreen = Screen();
         Assert.Contains("Crafted Knight Token!", lScreen);
         Assert.Contains("TokenProgressLabel: 19/20", lScreen);
         Run("press CraftedTokenPopup.HideMenu");
 
+        // The recipe now known, a plain message confirms the craft
         CraftToken();
+        Assert.Contains("Craft Knight Token? It will take 30m 0s.", Screen());
+        PressMessage(true);
+        CollectToken();
         lScreen = Screen();
         Assert.Contains("TokenUnlock", lScreen);
         Assert.Contains("TokenProgressLabel: 20/20", lScreen);
@@ -192,15 +207,10 @@ public class CraftingTests : StartTest
         Drag("Tile_GlowingMushroom", "Slot1");
         Drag("Tile_IronChunk", "Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
-        if (Screen().Contains("NewRecipeCraftedPopup"))
-        {
-            Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
-        }
-        else
-        {
-            UISingletonScreen<Message>.Instance.YesButtonCallback();
-            m_Commands.Step(1);
-        }
+    }
+
+    void CollectToken()
+    {
         Run("press CraftingSubPage.SkipButtonCallback", "wait 4", "press CraftingSubPage.CollectButtonCallback", "wait 1");
     }
 
