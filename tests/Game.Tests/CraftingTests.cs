@@ -256,4 +256,32 @@ public class CraftingTests : StartTest
         Assert.Equal(1, Count("MysticWater"));
         Assert.Equal("IronChunk", ((CraftableTileBase)GameObject.Find("Slot0").GetComponent<MiderelCraftableTile3D>()).Craftable.Type.Identifier);
     }
+
+    static CraftableInstance[] Ingredients(params object[] pPairs)
+    {
+        CraftableInstance[] lSet = new CraftableInstance[pPairs.Length / 2];
+        for (int i = 0; i < lSet.Length; i++)
+        {
+            lSet[i] = new CraftableInstance(Manager.FindCraftable((string)pPairs[i * 2]), (int)pPairs[i * 2 + 1], false);
+        }
+        return lSet;
+    }
+
+    [Fact]
+    public void RecipeMatchCountsWholeBatchesAndCraftingNeedsTheInventory()
+    {
+        Boot();
+        RecipeBook.RecipeLookupResult lTwice = Manager.Recipes.FindRecipeMatch(Ingredients("MysticWater", 2, "IronChunk", 3, "GlowingMushroom", 2));
+        Assert.Equal("StartMagnet1", lTwice.Recipe.Identifier);
+        Assert.Equal(2, lTwice.Quantity);
+        Assert.Null(Manager.Recipes.FindRecipeMatch(Ingredients("MysticWater", 1, "IronChunk", 1)));
+        Assert.Null(Manager.Recipes.FindRecipeMatch(Ingredients("MysticWater", 1, "IronChunk", 1, "GlowingMushroom", 1, "SeaShell", 1)));
+
+        // A matching set is refused while the inventory lacks one of its ingredients
+        Manager.AddCraftableInventory(Manager.FindCraftable("IronChunk"), 1);
+        Manager.AddCraftableInventory(Manager.FindCraftable("GlowingMushroom"), 1);
+        Assert.False(Manager.AttemptCraft(Ingredients("MysticWater", 1, "IronChunk", 1, "GlowingMushroom", 1)));
+        Assert.Null(Manager.NextPending);
+        Assert.Equal(1, Count("IronChunk"));
+    }
 }
