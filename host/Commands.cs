@@ -66,6 +66,9 @@ public class Commands
                 Touch(TouchPhase.Began, Vector2.zero);
                 Touch(TouchPhase.Ended, Vector2.zero);
                 break;
+            case "drag":
+                Drag(lWords[1], lWords[2]);
+                break;
             case "swipe":
                 Swipe(lWords[1]);
                 break;
@@ -139,6 +142,34 @@ public class Commands
             return;
         }
         lWidget.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Step(1);
+    }
+
+    /// <summary>
+    /// As NGUI turns a drag: the UIDragDropItem on the live object named pItem is picked up, the
+    /// pointer moves over the live object named pTarget (through the deepest camera that draws its
+    /// layer) and the item is released there.
+    /// </summary>
+    void Drag(string pItem, string pTarget)
+    {
+        GameObject lItemObject = GameObject.Find(pItem);
+        GameObject lTarget = GameObject.Find(pTarget);
+        UIDragDropItem lItem = lItemObject == null ? null : lItemObject.GetComponent<UIDragDropItem>();
+        if (lItem == null || lTarget == null)
+        {
+            m_Out.WriteLine("drag: no active " + (lItem == null ? pItem : pTarget));
+            return;
+        }
+        Camera lCamera = Camera.allCameras.Where(c => (c.cullingMask & (1 << lTarget.layer)) != 0)
+            .OrderByDescending(c => c.depth).FirstOrDefault();
+        lItem.StartDragging();
+        Step(1);
+        if (lCamera != null)
+        {
+            Input.SimulateMouse(lCamera.WorldToScreenPoint(lTarget.transform.position), false);
+        }
+        Step(1);
+        lItem.StopDragging(lTarget);
         Step(1);
     }
 

@@ -79,10 +79,6 @@ public static partial class Scenes
         Set(lTutorial, "m_PromptLabel", CraftingPrompt(lTutorial.transform, "Prompt"));
 
         // The popups
-        if (lUI.GetComponentInChildren<Message>(true) == null)
-        {
-            Child<Message>(lUI);
-        }
         Child<CraftingFailedPopup>(lUI);
         Child<CraftingCompletePopup>(lUI);
         Child<CraftingTutorialPopup>(lUI, false, "CraftingTutorialStart");
@@ -98,15 +94,6 @@ public static partial class Scenes
         Set(lCrafted, "m_Title", Part<UILabel>(lCrafted.transform, "TokenTitle"));
         Set(lCrafted, "m_ProgressText", Part<UILabel>(lCrafted.transform, "TokenMessage"));
         Set(lCrafted, "m_TokenProgressTile", CraftingTokenProgress(lCrafted.transform));
-
-        // A failed craft pays its coins through the streamer's stars (set up here unless the
-        // front-end did)
-        SpriteStreamer lStreamer = s_Roots.Find(r => r.GetComponent<SpriteStreamer>() != null).GetComponent<SpriteStreamer>();
-        if (lStreamer.GetComponent<UIPanel>() == null)
-        {
-            lStreamer.gameObject.AddComponent<UIPanel>();
-            Load(lStreamer, "Scene/SpriteStreamer");
-        }
 
         // The end of the tutorial readies the run's crafted pickup tutorial (made here unless the
         // run's HUD made it)

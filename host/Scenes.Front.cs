@@ -8,11 +8,6 @@ public static partial class Scenes
     {
         BuildCharacter(pUI);
         BuildThemeSelect(pUI);
-
-        // The streamer of reward sprites (the scene root made with the others) draws on its own panel.
-        SpriteStreamer lStreamer = s_Roots.Find(r => r.GetComponent<SpriteStreamer>() != null).GetComponent<SpriteStreamer>();
-        lStreamer.gameObject.AddComponent<UIPanel>();
-        Load(lStreamer, "Scene/SpriteStreamer");
     }
 
     /// <summary>
@@ -56,11 +51,6 @@ public static partial class Scenes
 
         lScreen.m_BoostTable = Part<UITable>(lRoot, "BoostPanel/Table");
         Set(lScreen, "m_TokenTutorialPopup", Child<TokenTutorial>(pUI.transform));
-        // The boost tab fills its table through the shop screen, which the store part builds.
-        if (pUI.GetComponentInChildren<ShopMain>(true) == null)
-        {
-            Child<ShopMain>(pUI.transform);
-        }
     }
 
     /// <summary>

@@ -11,8 +11,6 @@ public static partial class Scenes
         Load(Root<MysteryBox.MysteryBoxManager>(), "Scene/MysteryBoxManager");
 
         Transform lUI = pUI.transform;
-        Part<UIPanel>(lUI, "Wait").gameObject.SetActive(false);
-        Child<Message>(lUI);
 
         ShopMain lShop = Child<ShopMain>(lUI);
         Load(lShop, "Scene/ShopMain");

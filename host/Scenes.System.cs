@@ -16,8 +16,7 @@ public static partial class Scenes
         Root<MiderelAdverts>();
         Root<UIConnectivityBridge>();
 
-        // Screens every area uses: simple and yes/no messages, and the app store page.
-        Child<Message>(lUI);
+        // The app store page.
         Child<RateMeScreen>(lUI);
 
         BuildCloudScreens(lUI);

@@ -51,7 +51,10 @@ public static partial class Scenes
         Root<MusicBehaviour>();
         Root<GarbageCollector>();
         Root<FFWindowManager>();
-        Root<SpriteStreamer>();
+        // The streamer of reward sprites draws on its own panel.
+        SpriteStreamer lStreamer = Root<SpriteStreamer>();
+        lStreamer.gameObject.AddComponent<UIPanel>();
+        Load(lStreamer, "Scene/SpriteStreamer");
 
         // The UI root; the screens under it stay inactive until shown
         GameObject lUIRoot = Root<UIRoot>().gameObject;
@@ -62,6 +65,9 @@ public static partial class Scenes
         lUI.m_MainFade = Child<ScreenFade>(lUITransform, true);
         Child<LoadingScreen>(lUITransform);
         Child<MainMenuScreen>(lUITransform);
+        // Shared by every area: the wait panel and the simple and yes/no messages.
+        Part<UIPanel>(lUITransform, "Wait").gameObject.SetActive(false);
+        Child<Message>(lUITransform);
 
         BuildRun(lGame, lUI);
         BuildBoss(lGame, lUI);

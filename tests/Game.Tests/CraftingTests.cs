@@ -17,54 +17,15 @@ public class CraftingTests : StartTest
         return Manager.GetCraftableInventoryCount(Manager.FindCraftable(pCraftable));
     }
 
-    /// <summary>
-    /// The drag command the start needs ("drag Item Target"): as NGUI turns a drag, the item on the
-    /// named object is picked up, the pointer moves over the named target (through the top camera
-    /// that draws it) and the item is released there.
-    /// </summary>
-    void Drag(string pItem, string pTarget)
-    {
-        UIDragDropItem lItem = GameObject.Find(pItem).GetComponent<UIDragDropItem>();
-        GameObject lTarget = GameObject.Find(pTarget);
-        Camera lCamera = null;
-        foreach (Camera lEach in Camera.allCameras)
-        {
-            if ((lEach.cullingMask & (1 << lTarget.layer)) != 0 && (lCamera == null || lEach.depth > lCamera.depth))
-            {
-                lCamera = lEach;
-            }
-        }
-        lItem.StartDragging();
-        m_Commands.Step(1);
-        Input.SimulateMouse(lCamera.WorldToScreenPoint(lTarget.transform.position), false);
-        m_Commands.Step(1);
-        lItem.StopDragging(lTarget);
-        m_Commands.Step(1);
-    }
-
-    /// <summary>
-    /// press Message.OkButtonCallback (or Yes): the test run also loads the test platform's own
-    /// Message type, which the command finds first.
-    /// </summary>
-    void PressMessage(bool pYes)
-    {
-        if (pYes)
-        {
-            UISingletonScreen<Message>.Instance.YesButtonCallback();
-        }
-        else
-        {
-            UISingletonScreen<Message>.Instance.OkButtonCallback();
-        }
-        m_Commands.Step(1);
-    }
-
     [Fact]
     public void TutorialCraftsTheMagnetOnce()
     {
         // After the game's own tutorial the main menu invites the player to crafting
         Boot();
         User.Instance.SetSettingCloud("TutorialComplete", true);
+        // Today's other main-menu messages are already seen
+        User.Instance.SetSetting("DailyReward.DayOfYear", EvneDor.FuzzNetTime.UtcNow.DayOfYear);
+        User.Instance.SetSetting("DiscountPopup.LastShown", "LaunchPromotion");
         Restart();
         Run("wait 1");
         Assert.Contains("CraftingTutorialStart", Screen());
@@ -72,10 +33,10 @@ public class CraftingTests : StartTest
         Assert.Contains("Welcome to the crafting table!", Screen());
 
         // Two ingredients are placed for the player, the third is given to drag
-        PressMessage(false);
+        Run("press Message.OkButtonCallback");
         Run("wait 2");
         Assert.Equal(1, Count("MysticWater"));
-        Drag("Tile_MysticWater", "Slot2");
+        Run("drag Tile_MysticWater Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
         Assert.InRange(Manager.GetRemainingTime().TotalSeconds, 1, 5);
 
@@ -118,9 +79,9 @@ public class CraftingTests : StartTest
     {
         OpenWithMinerals("IronChunk", "SeaShell", "MysticWater", "IronChunk");
         Assert.Contains("Count: 2", Screen());
-        Drag("Tile_IronChunk", "Slot0");
-        Drag("Tile_SeaShell", "Slot1");
-        Drag("Tile_MysticWater", "Slot2");
+        Run("drag Tile_IronChunk Slot0");
+        Run("drag Tile_SeaShell Slot1");
+        Run("drag Tile_MysticWater Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
         Assert.Contains("You discovered a new recipe: Invincibility Starter!", Screen());
         Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
@@ -149,9 +110,9 @@ public class CraftingTests : StartTest
         OpenWithMinerals("GlowingMushroom", "SeaShell", "MysticWater", "MysticWater");
         int lCoins;
         User.Instance.GetSetting("Currency_Coins", out lCoins);
-        Drag("Tile_GlowingMushroom", "Slot0");
-        Drag("Tile_SeaShell", "Slot1");
-        Drag("Tile_MysticWater", "Slot2");
+        Run("drag Tile_GlowingMushroom Slot0");
+        Run("drag Tile_SeaShell Slot1");
+        Run("drag Tile_MysticWater Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
         Assert.Contains("CraftingFailedPopup", Screen());
         Assert.Null(Manager.NextPending);
@@ -193,7 +154,7 @@ public class CraftingTests : StartTest
         // The recipe now known, a plain message confirms the craft
         CraftToken();
         Assert.Contains("Craft Knight Token? It will take 30m 0s.", Screen());
-        PressMessage(true);
+        Run("press Message.YesButtonCallback");
         CollectToken();
         lScreen = Screen();
         Assert.Contains("TokenUnlock", lScreen);
@@ -203,9 +164,9 @@ public class CraftingTests : StartTest
 
     void CraftToken()
     {
-        Drag("Tile_SeaShell", "Slot0");
-        Drag("Tile_GlowingMushroom", "Slot1");
-        Drag("Tile_IronChunk", "Slot2");
+        Run("drag Tile_SeaShell Slot0");
+        Run("drag Tile_GlowingMushroom Slot1");
+        Run("drag Tile_IronChunk Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
     }
 
@@ -218,11 +179,11 @@ public class CraftingTests : StartTest
     public void IngredientsInAnyOrderMatchOneOfEachPerSlot()
     {
         OpenWithMinerals("IronChunk", "IronChunk", "GlowingMushroom", "SeaShell");
-        Drag("Tile_IronChunk", "Slot0");
-        Drag("Tile_IronChunk", "Slot0");
-        Drag("Tile_GlowingMushroom", "Slot1");
+        Run("drag Tile_IronChunk Slot0");
+        Run("drag Tile_IronChunk Slot0");
+        Run("drag Tile_GlowingMushroom Slot1");
         Assert.DoesNotContain("RewardCount", Screen());
-        Drag("Tile_SeaShell", "Slot2");
+        Run("drag Tile_SeaShell Slot2");
         string lScreen = Screen();
         Assert.Contains("Slot0Count: 1", lScreen);
         Assert.Contains("RewardCount: 1", lScreen);
@@ -237,9 +198,9 @@ public class CraftingTests : StartTest
     public void PendingCraftAndInventoryOutliveARestart()
     {
         OpenWithMinerals("IronChunk", "GlowingMushroom", "MysticWater", "MysticWater");
-        Drag("Tile_IronChunk", "Slot0");
-        Drag("Tile_GlowingMushroom", "Slot1");
-        Drag("Tile_MysticWater", "Slot2");
+        Run("drag Tile_IronChunk Slot0");
+        Run("drag Tile_GlowingMushroom Slot1");
+        Run("drag Tile_MysticWater Slot2");
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2", "press NewRecipeCraftedPopup.Confirm", "wait 1");
 
         Restart();
@@ -252,7 +213,7 @@ public class CraftingTests : StartTest
         Assert.InRange(Manager.GetRemainingTime().TotalMinutes, 4, 6);
 
         // The table takes no drop while the craft runs
-        Drag("Tile_MysticWater", "Slot0");
+        Run("drag Tile_MysticWater Slot0");
         Assert.Equal(1, Count("MysticWater"));
         Assert.Equal("IronChunk", ((CraftableTileBase)GameObject.Find("Slot0").GetComponent<MiderelCraftableTile3D>()).Craftable.Type.Identifier);
     }

@@ -60,6 +60,7 @@ public class StoreTests : StartTest
             Player.SetSetting("DailyReward.Day", pStreakDay);
         }
         Player.SetSettingCloud("TutorialComplete", true);
+        Player.SetSettingCloud("CraftingTutorialComplete", true);
         Player.SetSetting("DiscountPopup.LastShown", pDiscountPopupSeen ? "LaunchPromotion" : "");
         SaveGroup(pGroup);
         Restart();
