@@ -1,0 +1,307 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J3 pause and back button, J4 a run, J5 pickups and power-ups, J8 death, save me and the end of
+/// a run; then the rules they rest on: the game's state changes, pausing outside a run, and stats
+/// saved only after a load.
+/// </summary>
+public class RunTests : StartTest
+{
+    static MiderelController Runner { get { return MiderelController.Instance; } }
+    static GameController Game { get { return GameController.Instance; } }
+
+    /// <summary>
+    /// Presses start and runs frames until the intro is over (the track's pools are built in
+    /// slices of real time, so the number of frames varies).
+    /// </summary>
+    void StartRun()
+    {
+        Run("press MainMenuScreen.Callback_StartGame");
+        Until(() => Game.state == GameController.State.Endless, 600);
+        // The track past the tutorial is drawn at random
+        UnityEngine.Random.InitState(3);
+    }
+
+    void Until(Func<bool> pDone, int pMaxFrames)
+    {
+        for (int i = 0; i < pMaxFrames && !pDone(); i++)
+        {
+            m_Commands.Step(1);
+        }
+        Assert.True(pDone(), "timed out in " + Game.state);
+    }
+
+    /// <summary>
+    /// A pickup as the track lays one: its tag names it, in the runner's lane just ahead.
+    /// </summary>
+    static void LayPickup(string pTag)
+    {
+        GameObject lPickup = new GameObject(pTag);
+        lPickup.tag = pTag;
+        lPickup.transform.position = Runner.transform.position + new Vector3(0f, 0.75f, 1f);
+        lPickup.AddComponent<PickupBase>();
+    }
+
+    static int Setting(string pKey)
+    {
+        int lValue;
+        User.Instance.GetSetting(pKey, out lValue);
+        return lValue;
+    }
+
+    static List<ePickups> Bars()
+    {
+        List<ePickups> lBars = new List<ePickups>();
+        foreach (Transform lBar in UISingletonScreen<HUDEndlessPage>.Instance.m_leftGrid.transform)
+        {
+            if (lBar.gameObject.activeSelf)
+            {
+                lBars.Add(lBar.GetComponent<PickupBar>().Pickup);
+            }
+        }
+        return lBars;
+    }
+
+    [Fact]
+    public void RunFollowsTheSpeedCurveAndSwipesSteer()
+    {
+        Boot();
+        StartRun();
+        Run("wait 2");
+        Assert.Equal(MiderelController.eState.Endless, Runner.MiderelState);
+        Assert.Equal(Game.endlessTrackController.GetMiderelTargetVelocity(), Runner.CurrentVelocity, 1);
+        Assert.InRange(Runner.CurrentVelocity, 15f, 15.2f);
+        float lZ = Runner.transform.position.z;
+        Assert.True(Game.endlessTrackController.currentNode.trackInstance.transform.position.z <= lZ);
+
+        Run("swipe left", "wait 0.3");
+        Assert.Equal(-2.5f, Runner.transform.position.x, 3);
+        Run("swipe right", "swipe right", "wait 0.4");
+        Assert.Equal(2.5f, Runner.transform.position.x, 3);
+        Run("swipe up", "wait 0.2");
+        Assert.True(Runner.transform.position.y > 1f);
+        Run("wait 0.8", "swipe down");
+        Assert.Equal(0f, Runner.transform.position.y);
+        Assert.Equal(0.8f, Runner.GetComponent<BoxCollider>().size.y, 3);
+
+        Assert.True(Runner.transform.position.z > lZ + 15f);
+        string lScreen = Screen();
+        Assert.Contains("ManagedLabel HUDDistance: " + Mathf.FloorToInt(Runner.Distance), lScreen);
+        Assert.Matches("ManagedLabel HUDScore: [1-9]", lScreen);
+    }
+
+    [Fact]
+    public void PauseFreezesTheRunAndTheBackButtonPausesAndResumes()
+    {
+        Boot();
+        StartRun();
+        Run("wait 2");
+        Game.stats.endlessDistanceSinceTutorial = 12.5f;
+        Run("pause");
+        float lZ = Runner.transform.position.z;
+        float lSaved;
+        User.Instance.GetSetting("EndlessDistanceSinceTutorial", out lSaved);
+        Assert.Equal(12.5f, lSaved);
+        Run("wait 1", "resume", "wait 1");
+        Assert.Equal(lZ, Runner.transform.position.z);
+        Assert.Contains("HUDInternal > PauseMenu", Screen());
+
+        Run("press PauseMenu.Callback_Resume", "wait 0.5");
+        Assert.True(Runner.transform.position.z > lZ + 5f);
+        Run("key Escape");
+        Assert.Same(UISingletonScreen<PauseMenu>.Instance, UIScreen.TopScreen);
+        lZ = Runner.transform.position.z;
+        Run("wait 0.5", "key Escape", "wait 0.5");
+        Assert.Same(UISingletonScreen<HUDEndlessPage>.Instance, UIScreen.TopScreen);
+        Assert.True(Runner.transform.position.z > lZ + 5f);
+    }
+
+    [Fact]
+    public void CoinsAndPowerupsStartShowABarAndExpire()
+    {
+        Boot();
+        StartRun();
+        Run("wait 4.5");
+        Assert.Contains("ManagedLabel HUDCoins: 5", Screen());
+
+        foreach (string lTag in new string[] { "Pickup_Trollcopter", "Pickup_Magnet", "Pickup_DoubleJump", "Pickup_ScoreMultiplier", "Pickup_CoinMultiplier" })
+        {
+            LayPickup(lTag);
+            Run("wait 0.3");
+        }
+        PickupManager lPickups = PickupManager.Instance;
+        Assert.True(lPickups.Trollcopter && lPickups.Magnet && lPickups.DoubleJump && lPickups.ScoreMultipler && lPickups.CoinMultipler);
+        Assert.Equal(new List<ePickups> { ePickups.Trollcopter, ePickups.Magnet, ePickups.DoubleJump, ePickups.ScoreMultiplier, ePickups.CoinMultiplier }, Bars());
+        Assert.Equal(2, Runner.CurrentScoreMultiplier);
+        Run("wait 2");
+        Assert.Equal(Runner.m_SkyCoins_Height, Runner.transform.position.y, 3);
+
+        // The trollcopter lands after 8 s or so; the invincibility then keeps the runner safe
+        Until(() => !lPickups.Trollcopter, 600);
+        LayPickup("Pickup_Invincibility");
+        Run("wait 0.1");
+        Assert.True(lPickups.Invincibility);
+        Assert.Contains(ePickups.Invincibility, Bars());
+        Until(() => !(lPickups.Magnet || lPickups.DoubleJump || lPickups.ScoreMultipler || lPickups.CoinMultipler || lPickups.Invincibility), 600);
+        Assert.Equal(GameController.State.Endless, Game.state);
+        Run("wait 1.5");
+        Assert.Empty(Bars());
+        Assert.Equal(1, Runner.CurrentScoreMultiplier);
+    }
+
+    [Fact]
+    public void BoostsFillTheGaugeAndCraftedPickupsAreUsedFromTheHud()
+    {
+        Boot();
+        Game.tutorialComplete = true;
+        User.Instance.SetSettingCloud("Boost_BoostStart", 2);
+        User.Instance.SetSettingCloud("Boost_BoostScore", 1);
+        User.Instance.SetSettingCloud("CraftedPickup_StartMagnet1", 1);
+        Run("press MainMenuScreen.Callback_StartGame");
+        Until(() => UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud.IsVisible, 600);
+
+        // The first tile is the start boost: pressed in the intro, it waits for the run
+        Run("press CraftedPickupHudTile.OnButtonPressed");
+        Assert.Equal(GameController.State.Intro, Game.state);
+        Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
+        Until(() => Game.state == GameController.State.Endless, 300);
+        Run("wait 0.1");
+        Assert.True(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
+        Transform lGauge = UI.Instance.GetPanel("BoostStartGauge").transform;
+        Assert.True(lGauge.gameObject.activeSelf && lGauge.Find("Start1").gameObject.activeSelf);
+        Assert.False(lGauge.Find("Start2").gameObject.activeSelf);
+
+        CraftedPickupHud lHud = UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud;
+        MiderelCraftablePickup[] lOrder = Field<MiderelCraftablePickup[]>(lHud, "m_PickupOrder");
+        lHud.GetPickupTile(lOrder[1]).OnButtonPressed();
+        Assert.True(lGauge.Find("Score1").gameObject.activeSelf);
+        Assert.Equal(3, Runner.CurrentScoreMultiplier);
+        lHud.GetPickupTile(lOrder[2]).OnButtonPressed();
+        Assert.True(PickupManager.Instance.Magnet);
+        Assert.Contains(ePickups.Magnet, Bars());
+
+        Assert.Equal(1, Setting("Boost_BoostStart"));
+        Assert.Equal(0, Setting("CraftedPickup_StartMagnet1"));
+        Run("wait 5");
+        Assert.False(lHud.IsVisible);
+        Until(() => !lGauge.gameObject.activeSelf, 150);
+        Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
+    }
+
+    [Fact]
+    public void TheCraftedPickupTutorialHoldsTheIntroUntilThePickupIsUsed()
+    {
+        Boot();
+        Game.tutorialComplete = true;
+        User.Instance.SetSettingCloud("CraftedPickup_StartMagnet1", 1);
+        CraftedPickupHudTutorial.Instance.ShowTutorialNextRun = true;
+        Run("press MainMenuScreen.Callback_StartGame");
+        Until(() => Time.timeScale == 0f, 600);
+        Run("wait 2");
+        Assert.Equal(GameController.State.Intro, Game.state);
+        Assert.True(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
+
+        CraftedPickupHud lHud = UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud;
+        lHud.GetPickupTile(Field<MiderelCraftablePickup[]>(lHud, "m_PickupOrder")[2]).OnButtonPressed();
+        Run("wait 0.1");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(CraftedPickupHudTutorial.Instance.ShowTutorialNextRun);
+        Assert.False(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
+        Until(() => Game.state == GameController.State.Endless, 300);
+    }
+
+    [Fact]
+    public void DeathOffersSaveMeAndTheRunEndsThroughTheEndPages()
+    {
+        Boot();
+        List<GameController.State> lStates = new List<GameController.State>();
+        Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
+        StartRun();
+        MissionManager.Instance.IncrementMissionScore(Mission.EObjectiveType.k_collectCoins, 45);
+
+        // No jump at the tutorial's hurdle: the runner dies, and a new player is given gems
+        Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600);
+        Run("wait 1.2");
+        Assert.Contains("SaveMeGame > GetmTutorialPopup", Screen());
+        Run("press GemTutorial.HideMenu");
+        Assert.Contains("SaveMe Gems Cost: 1", Screen());
+        Run("press SaveMeScreen.SaveMeWithGems", "wait 0.5");
+        Assert.Equal(GameController.State.Endless, Game.state);
+        Assert.Equal(MiderelController.eState.Endless, Runner.MiderelState);
+        Assert.Equal(4, Setting("Currency_Gems"));
+
+        // The second death costs twice as much; letting it time out ends the run
+        Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600);
+        Run("wait 0.1");
+        Assert.Contains("SaveMe Gems Cost: 2", Screen());
+        Run("wait 4");
+        Assert.Contains("screens: GoalsEndFlowInner", Screen());
+        Assert.Equal(5, Setting("Currency_Coins"));
+
+        Run("press GoalsEndScreen.Next", "wait 1", "press GoalsEndScreen.Next", "press GoalsEndScreen.Next");
+        Assert.Equal(new List<GameController.State> { GameController.State.Intro, GameController.State.Endless, GameController.State.Death,
+            GameController.State.Endless, GameController.State.Death, GameController.State.Result, GameController.State.MainMenu }, lStates);
+        Assert.Contains("screens: MainMenuScreen", Screen());
+        Assert.Equal(1, MissionManager.Instance.CurrentScore);
+        StartRun();
+    }
+
+    [Fact]
+    public void StateChangesFollowTheirRules()
+    {
+        Boot();
+        List<GameController.State> lStates = new List<GameController.State>();
+        Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
+        Game.MainMenu(false);
+        Assert.Empty(lStates);
+        Game.MainMenu(true);
+        Assert.Equal(new List<GameController.State> { GameController.State.MainMenu }, lStates);
+
+        // Cloud syncing is only entered from the main menu or the results, never from a run
+        StartRun();
+        System.Reflection.MethodInfo lSetState = typeof(GameController).GetMethod("SetState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Exception lError = Assert.Throws<System.Reflection.TargetInvocationException>(() => lSetState.Invoke(Game, new object[] { GameController.State.CloudSyncing, false }));
+        Assert.IsType<NotImplementedException>(lError.InnerException);
+    }
+
+    [Fact]
+    public void PausingOutsideARunOrWhileBlockedShowsNoPauseMenu()
+    {
+        Boot();
+        Run("pause");
+        Assert.Equal(1f, Time.timeScale);
+        Run("resume");
+        Assert.False(UIScreen.IsScreenInStack(UISingletonScreen<PauseMenu>.Instance));
+
+        // The purchase tutorial's blocker turns the back button off while it is enabled
+        StartRun();
+        GameObject lBlocker = new GameObject("Blocker");
+        lBlocker.AddComponent<PurchaseTutorialBackBlocker>();
+        Run("key Escape");
+        Assert.False(UIScreen.IsScreenInStack(UISingletonScreen<PauseMenu>.Instance));
+        lBlocker.SetActive(false);
+        Run("key Escape");
+        Assert.True(UIScreen.IsScreenInStack(UISingletonScreen<PauseMenu>.Instance));
+    }
+
+    [Fact]
+    public void StatsSavedBeforeALoadReportAnError()
+    {
+        Boot();
+        GameController.Stats lStats = new GameController.Stats();
+        lStats.distanceInTheme = 7f;
+        lStats.SaveStats();
+        Assert.Contains("Trying to save stats without having attempted to load them first", m_Out.ToString());
+        float lSaved;
+        User.Instance.GetSetting("DistanceInTheme", out lSaved);
+        Assert.Equal(7f, lSaved);
+
+        string lLogged = m_Out.ToString();
+        lStats.LoadStats();
+        lStats.SaveStats();
+        Assert.Equal(lLogged.Length, m_Out.ToString().Length);
+    }
+}
