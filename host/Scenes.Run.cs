@@ -59,7 +59,7 @@ public static partial class Scenes
     {
         Child<DeathCutsceneScreen>(pUI.transform);
         SaveMeScreen lSaveMe = Child<SaveMeScreen>(pUI.transform);
-        Label(lSaveMe.transform, "SaveMe Gems Cost");
+        HudLabel(lSaveMe.transform, "SaveMe Gems Cost");
         Set(lSaveMe, "m_SaveMeGemsPopupNormal", Child<SaveMeGemsPopup>(pUI.transform, false, "SaveMeGemsPopup"));
         Set(lSaveMe, "m_SaveMeGemsPopupSale", Child<SaveMeGemsPopup>(pUI.transform, false, "SaveMeGemsPopupSale"));
         Child<GemTutorial>(pUI.transform);
@@ -83,19 +83,19 @@ public static partial class Scenes
     {
         HUDEndlessPage lHud = Child<HUDEndlessPage>(pUI.transform);
         Transform lRight = lHud.m_rightUI;
-        Label(Under(lHud.m_ScoreUI, lRight), "ManagedLabel HUDScore");
-        Label(Under(lHud.m_ScoreUIBoost, lRight), "ManagedLabel HUDScoreBoost");
-        Label(Under(lHud.m_CoinUI, lRight), "ManagedLabel HUDCoins");
-        Label(Under(lHud.m_CoinUIMultiplier, lRight), "ManagedLabel HUDCoinsBooster");
-        Label(lRight, "ManagedLabel HUDDistance");
-        Label(lHud.m_centerUI, "ManagedLabel ScoreMultiplier");
-        Label(lHud.m_GemsAnchor.transform, "ManagedLabel HUDDiamonds");
+        HudLabel(HudUnder(lHud.m_ScoreUI, lRight), "ManagedLabel HUDScore");
+        HudLabel(HudUnder(lHud.m_ScoreUIBoost, lRight), "ManagedLabel HUDScoreBoost");
+        HudLabel(HudUnder(lHud.m_CoinUI, lRight), "ManagedLabel HUDCoins");
+        HudLabel(HudUnder(lHud.m_CoinUIMultiplier, lRight), "ManagedLabel HUDCoinsBooster");
+        HudLabel(lRight, "ManagedLabel HUDDistance");
+        HudLabel(lHud.m_centerUI, "ManagedLabel ScoreMultiplier");
+        HudLabel(lHud.m_GemsAnchor.transform, "ManagedLabel HUDDiamonds");
 
         // The distance popup is a template the HUD copies: a label and a slide on its first child
         GameObject lPopup = lHud.m_distancePopup;
         lPopup.SetActive(false);
         Part<TweenPosition>(lPopup.transform, "Slide");
-        Label(lPopup.transform.Find("Slide"), "Label");
+        HudLabel(lPopup.transform.Find("Slide"), "Label");
 
         lHud.m_pickupBar = PickupBarPrefab("PickupBar");
         lHud.m_StartPickupBar = PickupBarPrefab("StartPickupBar");
@@ -108,7 +108,7 @@ public static partial class Scenes
         foreach (string lLayout in new string[] { "m_LayoutAvailable", "m_LayoutUsed", "m_LayoutUnavailable" })
         {
             CraftingHudTileLayout lTileLayout = Part<CraftingHudTileLayout>(lTile.transform, lLayout);
-            lTileLayout.m_Quantity = Label(lTileLayout.transform, "Quantity");
+            lTileLayout.m_Quantity = HudLabel(lTileLayout.transform, "Quantity");
             lTileLayout.m_Sprite = Part<UISprite>(lTileLayout.transform, "Icon");
             Set(lTile, lLayout, lTileLayout);
         }
@@ -140,13 +140,13 @@ public static partial class Scenes
         Set(lBoosts, "m_BoostScoreGuages", lScores.ToArray());
     }
 
-    static Transform Under(GameObject pObject, Transform pParent)
+    static Transform HudUnder(GameObject pObject, Transform pParent)
     {
         pObject.transform.SetParent(pParent, false);
         return pObject.transform;
     }
 
-    static UILabel Label(Transform pParent, string pName)
+    static UILabel HudLabel(Transform pParent, string pName)
     {
         return Part<UILabel>(pParent, pName);
     }
@@ -159,7 +159,7 @@ public static partial class Scenes
         PickupBar lBar = Resources.Load<PickupBar>("Scene/" + pName);
         Set(lBar, "progressBar", Part<UISprite>(lBar.transform, "Progress"));
         lBar.icon = Part<UISprite>(lBar.transform, "Icon");
-        lBar.quantity = Label(lBar.transform, "Quantity");
+        lBar.quantity = HudLabel(lBar.transform, "Quantity");
         lBar.tweenPosition = Part<TweenPosition>(lBar.transform, "Slide");
         lBar.tweenAlpha = Part<TweenAlpha>(lBar.transform, "Slide");
         Part<UIWidget>(lBar.transform, "Slide");

@@ -127,28 +127,30 @@ public class RunTests : StartTest
         Run("wait 4.5");
         Assert.Contains("ManagedLabel HUDCoins: 5", Screen());
 
-        foreach (string lTag in new string[] { "Pickup_Trollcopter", "Pickup_Magnet", "Pickup_DoubleJump", "Pickup_ScoreMultiplier", "Pickup_CoinMultiplier" })
+        foreach (string lTag in new string[] { "Pickup_Trollcopter", "Pickup_Magnet", "Pickup_DoubleJump", "Pickup_ScoreMultiplier", "Pickup_CoinMultiplier", "Pickup_Invincibility" })
         {
             LayPickup(lTag);
             Run("wait 0.3");
         }
         PickupManager lPickups = PickupManager.Instance;
-        Assert.True(lPickups.Trollcopter && lPickups.Magnet && lPickups.DoubleJump && lPickups.ScoreMultipler && lPickups.CoinMultipler);
-        Assert.Equal(new List<ePickups> { ePickups.Trollcopter, ePickups.Magnet, ePickups.DoubleJump, ePickups.ScoreMultiplier, ePickups.CoinMultiplier }, Bars());
+        Assert.True(lPickups.Trollcopter && lPickups.Magnet && lPickups.DoubleJump && lPickups.ScoreMultipler && lPickups.CoinMultipler && lPickups.Invincibility);
+        Assert.Equal(new List<ePickups> { ePickups.Trollcopter, ePickups.Magnet, ePickups.DoubleJump, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Invincibility }, Bars());
         Assert.Equal(2, Runner.CurrentScoreMultiplier);
         Run("wait 2");
         Assert.Equal(Runner.m_SkyCoins_Height, Runner.transform.position.y, 3);
 
-        // The trollcopter lands after 8 s or so; the invincibility then keeps the runner safe
-        Until(() => !lPickups.Trollcopter, 600);
-        LayPickup("Pickup_Invincibility");
-        Run("wait 0.1");
-        Assert.True(lPickups.Invincibility);
-        Assert.Contains(ePickups.Invincibility, Bars());
-        Until(() => !(lPickups.Magnet || lPickups.DoubleJump || lPickups.ScoreMultipler || lPickups.CoinMultipler || lPickups.Invincibility), 600);
-        Assert.Equal(GameController.State.Endless, Game.state);
+        // Kept in the air (out of reach of the track's own pickups) until the others expire
+        Until(() =>
+        {
+            if (!lPickups.Trollcopter)
+            {
+                LayPickup("Pickup_Trollcopter");
+            }
+            return !(lPickups.Magnet || lPickups.DoubleJump || lPickups.ScoreMultipler || lPickups.CoinMultipler || lPickups.Invincibility);
+        }, 600);
         Run("wait 1.5");
-        Assert.Empty(Bars());
+        Assert.Equal(GameController.State.Endless, Game.state);
+        Assert.All(Bars(), b => Assert.Equal(ePickups.Trollcopter, b));
         Assert.Equal(1, Runner.CurrentScoreMultiplier);
     }
 
