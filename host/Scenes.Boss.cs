@@ -1,4 +1,4 @@
-// The race scene's boss, theme change in a run, death, save me and the end of a run.
+// The race scene's boss and the theme change in a run.
 using System.Collections.Generic;
 using UnityEngine;
 

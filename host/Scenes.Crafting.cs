@@ -94,19 +94,6 @@ public static partial class Scenes
         Set(lCrafted, "m_Title", Part<UILabel>(lCrafted.transform, "TokenTitle"));
         Set(lCrafted, "m_ProgressText", Part<UILabel>(lCrafted.transform, "TokenMessage"));
         Set(lCrafted, "m_TokenProgressTile", CraftingTokenProgress(lCrafted.transform));
-
-        // The end of the tutorial readies the run's crafted pickup tutorial (made here unless the
-        // run's HUD made it)
-        if (s_Roots.Find(r => r.GetComponent<CraftedPickupHudTutorial>() != null) == null && lUI.GetComponentInChildren<CraftedPickupHudTutorial>(true) == null)
-        {
-            CraftedPickupHudTutorial lHudTutorial = Root<CraftedPickupHudTutorial>();
-            Set(lHudTutorial, "m_TutorialPickup", ((MiderelCraftablePickup[])Get(lManager, "m_Pickups"))[0]);
-            CraftedPickupHud lHud = lUI.GetComponentInChildren<CraftedPickupHud>(true);
-            if (lHud != null)
-            {
-                Set(lHudTutorial, "m_Hud", lHud);
-            }
-        }
     }
 
     /// <summary>
