@@ -75,6 +75,7 @@ public static partial class Scenes
         BuildFront(lGame, lUI);
         BuildCrafting(lGame, lUI);
         BuildSystem(lGame, lUI);
+        BuildWord(lGame, lUI);
 
         foreach (GameObject lRoot in s_Roots)
         {

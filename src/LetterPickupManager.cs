@@ -51,6 +51,7 @@ internal class LetterPickupManager : SingletonMonoBehaviour<LetterPickupManager>
 	{
 		GameController.Instance.PauseCallback += ApplicationPause;
 		User.Instance.OnCloudDataDownloaded += RefreshDailyWordData;
+		RefreshDailyWordData();
 	}
 
 	public void RefreshDailyWordData()
