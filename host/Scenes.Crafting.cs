@@ -86,7 +86,9 @@ public static partial class Scenes
         Set(lNewRecipe, "m_RecipeTilePrefab", CraftingRecipeTile("Crafting/RecipeTile"));
         Child<NeedMoreMineralsPopup>(lUI);
         Child<MineralRevealPopup>(lUI);
-        NewRecipeAvailable lAvailable = Child<NewRecipeAvailable>(lUI);
+        // Live from the start: its Start loads the recipes the player has seen, which its message
+        // check reads.
+        NewRecipeAvailable lAvailable = Child<NewRecipeAvailable>(lUI, true);
         Set(lAvailable, "m_RecipeTilePrefab", CraftingRecipeTile("Crafting/RecipeTile"));
         TokenUnlock lUnlock = Child<TokenUnlock>(lUI);
         lUnlock.m_TokenProgressTile = CraftingTokenProgress(lUnlock.transform);

@@ -65,11 +65,7 @@ namespace UnityEngine
         public static void Reset()
         {
             for (int lPass = 0; lPass < 3 && s_GameObjects.Count > 0; lPass++)
-            {
-                foreach (GameObject lObject in s_GameObjects.ToArray())
-                    if (!lObject.m_Destroyed && lObject.transform.parent == null)
-                        DestroyGameObject(lObject);
-            }
+                DestroyGameObjects(s_GameObjects.FindAll(o => !o.m_Destroyed && o.transform.parent == null));
             foreach (GameObject lObject in s_GameObjects.ToArray())
                 MarkDestroyed(lObject);
             s_GameObjects.Clear();
@@ -295,9 +291,17 @@ namespace UnityEngine
 
         static void DestroyGameObject(GameObject pObject)
         {
-            if (pObject.m_Destroyed)
-                return;
-            List<GameObject> lObjects = Subtree(pObject);
+            DestroyGameObjects(new List<GameObject> { pObject });
+        }
+
+        // Destroys the hierarchies as one, as a scene unloads: every script is disabled and told
+        // OnDestroy while the others still stand, and then all are gone.
+        internal static void DestroyGameObjects(List<GameObject> pRoots)
+        {
+            List<GameObject> lObjects = new List<GameObject>();
+            foreach (GameObject lRoot in pRoots)
+                if (!lRoot.m_Destroyed)
+                    lObjects.AddRange(Subtree(lRoot));
             foreach (GameObject lObject in lObjects)
                 foreach (Component lComponent in lObject.m_Components.ToArray())
                     Disable(lComponent as MonoBehaviour);
@@ -305,7 +309,8 @@ namespace UnityEngine
                 foreach (Component lComponent in lObject.m_Components.ToArray())
                     if (lComponent is MonoBehaviour && ((MonoBehaviour)lComponent).m_Awoken && !lComponent.m_Destroyed)
                         Messages.Send(lComponent, "OnDestroy");
-            pObject.transform.AttachTo(null);
+            foreach (GameObject lRoot in pRoots)
+                lRoot.transform.AttachTo(null);
             foreach (GameObject lObject in lObjects)
                 MarkDestroyed(lObject);
         }

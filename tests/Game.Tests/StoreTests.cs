@@ -215,7 +215,7 @@ public class StoreTests : StartTest
         Assert.Contains("m_SoftCurrencyCostLabel: 250", lShown);
         Run("press DailyRewardPopup.CollectRewardCallback");
         Assert.Equal(250, Setting("Currency_Coins"));
-        Assert.Same(MainMenuScreen.Instance, UIScreen.TopScreen);
+        Assert.False(UIScreen.IsScreenInStack(DailyPopup()));
         Assert.False(DailyPopup().ReadyToDisplayMessage());
     }
 

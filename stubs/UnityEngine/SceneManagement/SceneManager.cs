@@ -46,9 +46,7 @@ namespace UnityEngine.SceneManagement
             AsyncOperation lOperation = s_PendingOperation;
             s_PendingIndex = -1;
             s_PendingOperation = null;
-            foreach (GameObject lRoot in EngineLoop.SceneRoots())
-                if (!lRoot.m_DontDestroyOnLoad)
-                    Object.DestroyImmediate(lRoot);
+            EngineLoop.DestroyGameObjects(EngineLoop.SceneRoots().FindAll(r => !r.m_DontDestroyOnLoad));
             s_ActiveIndex = lIndex;
             Time.s_LevelLoadTime = Time.s_Time;
             Placeholders.s_BuilderDepth++;
