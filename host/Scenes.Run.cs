@@ -17,7 +17,7 @@ public static partial class Scenes
         Root<ChallengeManager>();
         Root<LetterPickupManager>();
         MiderelController lRunner = Root<MiderelController>();
-        Root<CameraController>();
+        Load(Root<CameraController>(), "Runner/CameraController");
         Set(pGame, "introController", Root<IntroController>());
         Root<FollowManager>();
         Root<OutfitPowerManager>();
