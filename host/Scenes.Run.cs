@@ -71,6 +71,8 @@ public static partial class Scenes
         Set(lGoals, "m_CompletedDisplay", lCompleted);
         Set(lGoals, "m_MissionPage", Child<MissionsPage>(lGoals.transform, true));
         Child<VariableSegmentedProgress>(lGoals.transform, true);
+        // Paying the goals' points may raise the speed level, which a popup announces
+        Child<SpeedLevelUpgradePopup>(pUI.transform);
         Child<HuntEndFlowPage>(pUI.transform);
         Child<BossUnlockEndScreen>(pUI.transform);
     }

@@ -81,15 +81,27 @@ public class TrackLayer : MonoBehaviour
 			lAnyInRange |= lInRange;
 			if (lInRange && pRangeType == RangeType.Partial)
 			{
-				m_Items[i].token.assetGameObject.SetActive(false);
+				Hide(m_Items[i]);
 			}
 		}
 		if (lAnyInRange && pRangeType == RangeType.Full)
 		{
 			for (int i = 0; i < m_Items.Count; ++i)
 			{
-				m_Items[i].token.assetGameObject.SetActive(false);
+				Hide(m_Items[i]);
 			}
+		}
+	}
+
+	/// <summary>
+	/// A boost clears what the runner would hit or collect; the track's triggers and tunnel models stay.
+	/// </summary>
+	private static void Hide(PlacedItem pItem)
+	{
+		int lLayer = pItem.token.assetGameObject.layer;
+		if (lLayer == (int)GameController.GameLayers.Obstacle || lLayer == (int)GameController.GameLayers.ObstacleTrigger || lLayer == (int)GameController.GameLayers.Collectable)
+		{
+			pItem.token.assetGameObject.SetActive(false);
 		}
 	}
 

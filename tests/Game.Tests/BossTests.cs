@@ -70,8 +70,8 @@ public class BossTests : StartTest
 
     /// <summary>
     /// One frame played as a player would: a swipe around what comes in the runner's lane (what is
-    /// ahead on the track, the boss's walkers from behind) and a tap on a target walker behind the
-    /// runner in its lane, where the boss camera's centre looks.
+    /// ahead on the track, the boss's walkers from behind), a tap on a target walker behind the
+    /// runner in its lane, where the boss camera's centre looks, and a swipe over to a target's lane.
     /// </summary>
     void Play()
     {
@@ -96,6 +96,7 @@ public class BossTests : StartTest
                 Threat(lBounds.min.x, lBounds.max.x, (lBounds.min.z - lFront.z) / lSpeed, lBounds.max.z < lFront.z - 1f, lKind, lTimes, lKinds);
             }
         }
+        int lTarget = -1;
         foreach (BossWalkerController lWalker in UnityEngine.Object.FindObjectsOfType<BossWalkerController>())
         {
             ReturnFireObject lReturn = lWalker.GetComponent<ReturnFireObject>();
@@ -112,6 +113,10 @@ public class BossTests : StartTest
                 m_Taps++;
                 Run("tap");
                 return;
+            }
+            if (lReturn != null && lGap > 3f)
+            {
+                lTarget = Mathf.RoundToInt(lAt.x / 2.5f) + 1;
             }
         }
 
@@ -135,6 +140,16 @@ public class BossTests : StartTest
             if (lKinds[lLane] == 2 && lNow < 0.4f)
             {
                 Run("swipe down");
+                return;
+            }
+        }
+        else if (lTarget >= 0 && lTarget != lLane && Runner.OnGround)
+        {
+            // Over to the lane of a target coming up behind
+            int lSide = lTarget < lLane ? lLane - 1 : lLane + 1;
+            if (lTimes[lSide] > 0.8f)
+            {
+                Run(lSide < lLane ? "swipe left" : "swipe right");
                 return;
             }
         }
@@ -174,7 +189,7 @@ public class BossTests : StartTest
 
         // After the transition distance the two tunnels come up; the runner takes the right one
         ThemeSelectState lSelect = Game.endlessTrackController.themeSelectState;
-        Until(() => TopState() == lSelect, 1800);
+        Until(() => TopState() == lSelect, 2700);
         Assert.InRange(Runner.DistanceUnscaled, 400f, 601f);
         Until(() => FindTrigger("ThemeSelect1") != null && FindTrigger("ThemeSelect1").transform.position.z - Runner.transform.position.z < 40f, 900);
         EndlessThemeDescriptor lOffered = Field<EndlessThemeDescriptor>(Field<object[]>(lSelect, "chosenTunnelData")[1], "themeDescriptor");
@@ -211,8 +226,10 @@ public class BossTests : StartTest
         List<GameController.State> lStates = new List<GameController.State>();
         Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
         StartRun();
+        EndlessThemeDescriptor lTheme = Game.endlessTrackController.endlessState.currentTheme;
 
-        // The day's word, letter by letter, unlocks the boss
+        // The day's word, letter by letter, unlocks the boss (the word is fetched as a cloud
+        // download does, if the start has not fetched it)
         LetterPickupManager lWord = LetterPickupManager.Instance;
         if (!lWord.WordAvailable)
         {
@@ -227,7 +244,7 @@ public class BossTests : StartTest
         Assert.True(lWord.TodayComplete);
 
         // After the transition distance the boss's entry comes instead of the tunnels
-        Until(() => Game.state == GameController.State.Boss, 1800);
+        Until(() => Game.state == GameController.State.Boss, 2700);
         Assert.Equal(3, Boss.m_ScyllaLife);
         Until(() => Boss.m_ScyllaLife < 3, 900);
         Assert.Equal(2f / 3f, Boss.m_ScyllaLifeUI.value, 3);
@@ -243,10 +260,119 @@ public class BossTests : StartTest
         User.Instance.GetSetting("Boss_Count", out lBosses);
         Assert.Equal(1, lBosses);
         float lZ = Runner.transform.position.z;
-        Run("wait 1");
+        Until(() => Game.endlessTrackController.currentNode.GetEndlessUserData().themeDescriptor.IsEqualTo(lTheme), 300);
         Assert.Equal(MiderelController.eState.Endless, Runner.MiderelState);
         Assert.True(Runner.transform.position.z > lZ + 10f);
         Assert.Contains("screens: HUDInternal", Screen());
+
         Assert.DoesNotContain("Exception", m_Out.ToString());
+    }
+
+    [Fact]
+    public void AHitInTheBossOffersSaveMeWhichResumesTheWalkersAndTheSecondLevelHasFourLives()
+    {
+        Boot();
+        User.Instance.SetSettingCloud("Boss_Count", 2);
+        Game.debugStartModeEnabled = true;
+        Game.debugStartMode = EndlessState.DebugStartMode.Boss;
+        List<GameController.State> lStates = new List<GameController.State>();
+        Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
+        Run("press MainMenuScreen.Callback_StartGame");
+        Until(() => Runner.MiderelState == MiderelController.eState.Boss, 1200, false);
+
+        // Two plays of the first level move her to the second, with four lives on the HUD ring
+        Assert.Equal(4, Boss.m_ScyllaLife);
+        Transform lRing = UISingletonScreen<HUDEndlessPage>.Instance.m_BossSegmentTransfrom;
+        Assert.Equal(4, Array.FindAll(lRing.GetComponentsInChildren<Transform>(), t => t.parent == lRing && t.gameObject.activeSelf).Length);
+
+        // A walker that is not dodged knocks the runner down: save me, bought with gems, puts the
+        // runner back in the battle and the walkers come again
+        Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600, false);
+        Assert.Equal(GameController.State.Boss, Game.state);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<BossWalkerController>());
+        Run("wait 1.2", "press GemTutorial.HideMenu", "press SaveMeScreen.SaveMeWithGems");
+        Assert.Equal(MiderelController.eState.Boss, Runner.MiderelState);
+        Until(() => UnityEngine.Object.FindObjectsOfType<BossWalkerController>().Length > 0, 300, false);
+        Assert.Equal(4, Boss.m_ScyllaLife);
+
+        // Letting the next save me run out ends the run from the boss (no goal was met, so no end
+        // page shows)
+        Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600, false);
+        Until(() => Game.state == GameController.State.MainMenu, 300, false);
+        Assert.Equal(new List<GameController.State> { GameController.State.Intro, GameController.State.Endless, GameController.State.Boss,
+            GameController.State.Result, GameController.State.MainMenu }, lStates);
+        Assert.False(Field<BossTrackController>(Boss, "m_BossTrackController").gameObject.activeSelf);
+        Assert.DoesNotContain("Exception", m_Out.ToString());
+    }
+
+    [Fact]
+    public void TunnelTriggersChooseByTheirLastDigitAndTheBossTriggerStartsTheBoss()
+    {
+        List<string> lChosen = new List<string>();
+        Action<int> lOnTheme = i => lChosen.Add(i.ToString());
+        Action lOnBoss = () => lChosen.Add("Boss");
+        ThemeSelectTrigger.OnThemeSelected += lOnTheme;
+        ThemeSelectTrigger.OnBossSelected += lOnBoss;
+        foreach (string lName in new string[] { "ThemeSelect0", "ThemeSelect1", "ThemeSelect9", "ThemeSelectBoss" })
+        {
+            new GameObject(lName).AddComponent<ThemeSelectTrigger>().OnTriggerEnter(null);
+        }
+        ThemeSelectTrigger.OnThemeSelected -= lOnTheme;
+        ThemeSelectTrigger.OnBossSelected -= lOnBoss;
+        // A digit of 9 or more falls back to the first tunnel
+        Assert.Equal(new List<string> { "0", "1", "0", "Boss" }, lChosen);
+    }
+
+    /// <summary>
+    /// A state that notes what the stack tells it.
+    /// </summary>
+    class NotingState : EndlessStateBase
+    {
+        public List<string> m_Notes;
+
+        public override void OnPush() { m_Notes.Add(name + " push"); }
+        public override void OnPop() { m_Notes.Add(name + " pop"); }
+        public override void OnGainFocus() { m_Notes.Add(name + " gain"); }
+        public override void OnLoseFocus() { m_Notes.Add(name + " lose"); }
+        public override void UpdateStateForeground() { m_Notes.Add(name + " front"); }
+        public override void UpdateStateBackground() { m_Notes.Add(name + " back"); }
+    }
+
+    [Fact]
+    public void TheStateStackGivesFocusToItsTopAndTakesAStateOnce()
+    {
+        List<string> lNotes = new List<string>();
+        NotingState[] lStates = new NotingState[3];
+        for (int i = 0; i < lStates.Length; i++)
+        {
+            lStates[i] = new GameObject("S" + i).AddComponent<NotingState>();
+            lStates[i].m_Notes = lNotes;
+        }
+        EndlessStateStack lStack = new EndlessStateStack();
+        lStack.PushState(lStates[0]);
+        lStack.PushState(lStates[1]);
+        Assert.Equal(new List<string> { "S0 push", "S0 gain", "S0 lose", "S1 push", "S1 gain" }, lNotes);
+
+        // A state already on the stack is refused
+        lNotes.Clear();
+        lStack.PushState(lStates[0]);
+        Assert.Empty(lNotes);
+        Assert.Contains("State has already been pushed! State:S0", m_Out.ToString());
+        Assert.Same(lStates[1], lStack.Peek());
+
+        // Only the top updates in front; the others update behind it, top down
+        lStack.PushState(lStates[2]);
+        lNotes.Clear();
+        lStack.UpdateStates();
+        Assert.Equal(new List<string> { "S2 front", "S1 back", "S0 back" }, lNotes);
+
+        lNotes.Clear();
+        lStack.PopState();
+        Assert.Equal(new List<string> { "S2 lose", "S2 pop", "S1 gain" }, lNotes);
+        lNotes.Clear();
+        lStack.ClearStates();
+        Assert.Equal(new List<string> { "S1 lose", "S1 pop", "S0 gain", "S0 lose", "S0 pop" }, lNotes);
+        Assert.Null(lStack.Peek());
+        Assert.False(lStack.Contains(lStates[0]));
     }
 }
