@@ -264,7 +264,6 @@ public class BossTests : StartTest
         Assert.Equal(MiderelController.eState.Endless, Runner.MiderelState);
         Assert.True(Runner.transform.position.z > lZ + 10f);
         Assert.Contains("screens: HUDInternal", Screen());
-
         Assert.DoesNotContain("Exception", m_Out.ToString());
     }
 
