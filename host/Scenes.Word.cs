@@ -14,9 +14,6 @@ public static partial class Scenes
         Set(lWord, "m_Label", Part<UILabel>(lWord.transform, "DailyWord"));
         Set(lUI.Find("BossUnlockEndScreen").GetComponent<BossUnlockEndScreen>(), "m_WordDisplay", lWord);
 
-        // The goals page opens it when the run's missions raise the player's level
-        Child<SpeedLevelUpgradePopup>(lUI);
-
         HuntWeekTile lTile = HuntWeekTilePrefab();
         Set(lUI.Find("HuntEndFlowPage").GetComponent<HuntEndFlowPage>(), "m_HuntTilePrefab", lTile);
         Set(Child<HuntMainMenuPage>(lUI), "m_HuntTilePrefab", lTile);

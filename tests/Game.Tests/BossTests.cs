@@ -17,17 +17,6 @@ public class BossTests : StartTest
     float m_NextTap;
     int m_Taps;
 
-    public BossTests()
-    {
-        // What a new process starts with: no handler left on the track triggers' static events by
-        // an earlier game's states
-        foreach (string lEvent in new string[] { "OnThemeSelected", "OnBossSelected" })
-        {
-            typeof(ThemeSelectTrigger).GetField(lEvent, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        }
-        typeof(ThemeTunnelPlaceholder).GetField("GetTunnelEntranceModelPrefabFunc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-    }
-
     /// <summary>
     /// A player past the tutorial starts a run (the track past the start is drawn at random).
     /// </summary>

@@ -39,6 +39,11 @@ public abstract class StartTest : IDisposable
         typeof(StoreManager).GetProperty("Instance").SetValue(null, new StoreManager());
         BrivaRo.Store.UnityIAPProvider.UnityPurchasingInitialised = false;
         typeof(ShopBaseSingleton<ShopMain>).GetField("m_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        foreach (string lEvent in new string[] { "OnThemeSelected", "OnBossSelected" })
+        {
+            typeof(ThemeSelectTrigger).GetField(lEvent, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+        typeof(ThemeTunnelPlaceholder).GetField("GetTunnelEntranceModelPrefabFunc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>
