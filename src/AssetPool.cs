@@ -37,11 +37,6 @@ public class AssetPool
 		autoGrow = pAutoGrow;
 	}
 
-	public int instanceCount
-	{
-		get { return m_All.Count; }
-	}
-
 	public IEnumerator UpdateInstances(TrackAssetPoolGroup.UpdateType pUpdateType, YieldTimer pYieldTimer)
 	{
 		while (m_All.Count < targetInstanceCount)

@@ -6,12 +6,6 @@ public class UIAtlas : MonoBehaviour
 {
 	[SerializeField] private List<UISpriteData> mSprites = new List<UISpriteData>();
 
-	public List<UISpriteData> spriteList
-	{
-		get { return mSprites; }
-		set { mSprites = value; }
-	}
-
 	public UISpriteData GetSprite(string name)
 	{
 		if (!string.IsNullOrEmpty(name))

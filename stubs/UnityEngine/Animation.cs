@@ -11,16 +11,8 @@ namespace UnityEngine
         public AnimationClip() { }
 
         public float length { get { return m_Length; } }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; } = true;
-
-        // The clip lasts as long as its longest curve.
-        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve != null && curve.length > 0)
-                m_Length = Mathf.Max(m_Length, curve[curve.length - 1].time);
-        }
     }
 
     public sealed class AnimationState
@@ -101,12 +93,10 @@ namespace UnityEngine
     {
         [SerializeField] AnimationClip m_Animation;
         [SerializeField] List<AnimationClip> m_Animations = new List<AnimationClip>();
-        [SerializeField] bool m_PlayAutomatically = true;
         [SerializeField] WrapMode m_WrapMode;
         readonly List<AnimationState> m_States = new List<AnimationState>();
 
         public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         List<AnimationState> States
@@ -126,21 +116,11 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 
-        public int GetClipCount() { return States.Count; }
-
         public AnimationClip GetClip(string name)
         {
             AnimationState lState = this[name];
             return lState == null ? null : lState.clip;
         }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            RemoveClip(newName);
-            States.Add(new AnimationState(this, clip, newName));
-        }
-
-        public void RemoveClip(string clipName) { States.RemoveAll(s => s.name == clipName); }
 
         public bool isPlaying { get { return States.Exists(s => s.Playing); } }
 
@@ -206,14 +186,10 @@ namespace UnityEngine
             return m_Parameters.TryGetValue(pName, out lValue) && lValue is T ? (T)lValue : default(T);
         }
 
-        public void SetTrigger(string name) { m_Parameters[name] = true; }
-        public void ResetTrigger(string name) { m_Parameters.Remove(name); }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
         public void SetFloat(string name, float value) { m_Parameters[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
 
         string m_State;
 

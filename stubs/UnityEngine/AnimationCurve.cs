@@ -135,24 +135,6 @@ namespace UnityEngine
             return Array.FindIndex(m_Curve, k => k.time == key.time);
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            List<Keyframe> lKeys = new List<Keyframe>(m_Curve);
-            lKeys.RemoveAt(index);
-            if (lKeys.Exists(k => k.time == key.time))
-                return index;
-            lKeys.Add(key);
-            keys = lKeys.ToArray();
-            return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
-
-        public void RemoveKey(int index)
-        {
-            List<Keyframe> lKeys = new List<Keyframe>(m_Curve);
-            lKeys.RemoveAt(index);
-            m_Curve = lKeys.ToArray();
-        }
-
         // Both tangents of the key get the weighted mean of the slopes to its neighbours.
         public void SmoothTangents(int index, float weight)
         {
@@ -186,11 +168,6 @@ namespace UnityEngine
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
     }
 }

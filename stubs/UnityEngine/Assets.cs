@@ -42,17 +42,6 @@ namespace UnityEngine
             return lShader;
         }
 
-        public static int PropertyToID(string name)
-        {
-            int lIndex = s_PropertyNames.IndexOf(name);
-            if (lIndex < 0)
-            {
-                s_PropertyNames.Add(name);
-                lIndex = s_PropertyNames.Count - 1;
-            }
-            return lIndex;
-        }
-
         internal static string PropertyName(int pID) { return s_PropertyNames[pID]; }
     }
 
@@ -118,7 +107,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) { SetColor(Shader.PropertyName(nameID), value); }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
     }
@@ -135,10 +123,7 @@ namespace UnityEngine
 
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
-        public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
-        public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
         public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
         public Bounds bounds { get; set; }
 
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }

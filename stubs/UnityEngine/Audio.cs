@@ -24,8 +24,6 @@ namespace UnityEngine
         [SerializeField] float m_Volume = 1f;
         [SerializeField] float m_Pitch = 1f;
         [SerializeField] bool m_Loop;
-        [SerializeField] bool m_Mute;
-        [SerializeField] bool m_PlayOnAwake = true;
         bool m_Playing;
         bool m_Paused;
         double m_StartTime;
@@ -36,8 +34,6 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         float Duration { get { return m_Clip == null ? 0f : m_Clip.length / Mathf.Max(Mathf.Abs(m_Pitch), 0.0001f); } }
 

@@ -18,10 +18,5 @@ namespace UnityEngine
                     EngineLoop.Sync((MonoBehaviour)this);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.IsLive; }
-        }
     }
 }

@@ -86,8 +86,6 @@ namespace UnityEngine
             return true;
         }
 
-        public Vector3 ClosestPoint(Vector3 point) { return Vector3.Max(min, Vector3.Min(max, point)); }
-
         public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents; }
         public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 

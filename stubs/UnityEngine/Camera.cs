@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         [SerializeField] float m_FieldOfView = 60f;
@@ -15,8 +13,6 @@ namespace UnityEngine
         [SerializeField] Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
         [SerializeField] int m_CullingMask = -1;
         [SerializeField] float m_Depth;
-        [SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
 
         // The first enabled camera tagged MainCamera in the scene.
         public static Camera main
@@ -44,19 +40,12 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public int eventMask { get; set; } = -1;
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
 
         public Rect pixelRect
         {
@@ -64,11 +53,7 @@ namespace UnityEngine
             set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { Rect lPixels = pixelRect; return lPixels.height > 0f ? lPixels.width / lPixels.height : 1f; } }
-
-        public void Render() { }
 
         // Half the view's height at distance 1 (perspective) or in world units (orthographic).
         float HalfHeight(float pDistance)
@@ -108,8 +93,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         public Ray ViewportPointToRay(Vector3 position)
         {

@@ -15,20 +15,12 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color grey { get { return gray; } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
 
         public float this[int index]
         {
@@ -61,40 +53,6 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            float lMax = rgbColor.maxColorComponent;
-            float lMin = Mathf.Min(Mathf.Min(rgbColor.r, rgbColor.g), rgbColor.b);
-            float lDelta = lMax - lMin;
-            V = lMax;
-            S = lMax > 0f ? lDelta / lMax : 0f;
-            if (lDelta <= 0f)
-                H = 0f;
-            else if (lMax == rgbColor.r)
-                H = Mathf.Repeat((rgbColor.g - rgbColor.b) / lDelta, 6f) / 6f;
-            else if (lMax == rgbColor.g)
-                H = ((rgbColor.b - rgbColor.r) / lDelta + 2f) / 6f;
-            else
-                H = ((rgbColor.r - rgbColor.g) / lDelta + 4f) / 6f;
-        }
-
-        public static Color HSVToRGB(float H, float S, float V)
-        {
-            float lH = Mathf.Repeat(H, 1f) * 6f;
-            int lSector = Mathf.FloorToInt(lH) % 6;
-            float lF = lH - Mathf.Floor(lH);
-            float lP = V * (1f - S), lQ = V * (1f - S * lF), lT = V * (1f - S * (1f - lF));
-            switch (lSector)
-            {
-                case 0: return new Color(V, lT, lP);
-                case 1: return new Color(lQ, V, lP);
-                case 2: return new Color(lP, V, lT);
-                case 3: return new Color(lP, lQ, V);
-                case 4: return new Color(lT, lP, V);
-                default: return new Color(V, lP, lQ);
-            }
-        }
 
         public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
         public override bool Equals(object other) { return other is Color && Equals((Color)other); }

@@ -70,8 +70,6 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get { return s_Logger; } }
 
-        public static bool isDebugBuild { get { return true; } }
-
         static string Text(object pMessage) { return pMessage == null ? "Null" : pMessage.ToString(); }
 
         static void Write(LogType pType, object pMessage, Object pContext)
@@ -88,8 +86,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) { s_Logger.LogException(exception, null); }
         public static void LogException(Exception exception, Object context) { s_Logger.LogException(exception, context); }
         public static void LogFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Log, null, format, args); }
-        public static void LogWarningFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Warning, null, format, args); }
-        public static void LogErrorFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Error, null, format, args); }
 
         public static void Assert(bool condition)
         {
@@ -105,8 +101,5 @@ namespace UnityEngine
 
         // Pauses the editor; there is no editor here.
         public static void Break() { }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -91,19 +91,10 @@ namespace UnityEngine
 
         public static void SendApplicationPause(bool pPaused) { Broadcast("OnApplicationPause", pPaused); }
 
-        public static void SendApplicationFocus(bool pFocused) { Broadcast("OnApplicationFocus", pFocused); }
-
         public static void SendApplicationQuit()
         {
             Broadcast("OnApplicationQuit", null);
             PlayerPrefs.Save();
-        }
-
-        // Fills the still-null serialized fields of a component added outside a scene builder with
-        // placeholders, as a scene builder does (see Placeholders).
-        public static void FillPlaceholders(Component pComponent)
-        {
-            Placeholders.FillNow(pComponent);
         }
 
         static void Broadcast(string pMessage, object pArg)

@@ -294,25 +294,5 @@ namespace UnityEngine
                     return lObject;
             return null;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] lFound = FindGameObjectsWithTag(tag);
-            return lFound.Length > 0 ? lFound[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> lResult = new List<GameObject>();
-            foreach (GameObject lObject in EngineLoop.s_GameObjects.ToArray())
-                if (lObject.m_Tag == tag && lObject.IsLive)
-                    lResult.Add(lObject);
-            return lResult.ToArray();
-        }
     }
 }

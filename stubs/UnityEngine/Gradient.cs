@@ -28,22 +28,7 @@ namespace UnityEngine
         [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
         [SerializeField] GradientMode m_Mode;
 
-        public GradientColorKey[] colorKeys { get { return m_ColorKeys; } set { m_ColorKeys = Sorted(value, k => k.time); } }
-        public GradientAlphaKey[] alphaKeys { get { return m_AlphaKeys; } set { m_AlphaKeys = Sorted(value, k => k.time); } }
         public GradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
-        static T[] Sorted<T>(T[] pKeys, Func<T, float> pTime)
-        {
-            T[] lKeys = (T[])pKeys.Clone();
-            Array.Sort(lKeys, (a, b) => pTime(a).CompareTo(pTime(b)));
-            return lKeys;
-        }
 
         public Color Evaluate(float time)
         {

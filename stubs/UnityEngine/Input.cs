@@ -7,9 +7,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
@@ -85,14 +83,11 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return true; } }
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 
         static KeyCode MouseKey(int pButton) { return KeyCode.Mouse0 + pButton; }
         public static bool GetMouseButton(int button) { return GetKey(MouseKey(button)); }
@@ -102,8 +97,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Held.Contains(key) && !s_HeldBefore.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !s_Held.Contains(key) && s_HeldBefore.Contains(key); }
-
-        public static bool anyKey { get { return s_Held.Count > 0; } }
 
         public static bool anyKeyDown
         {
@@ -115,10 +108,5 @@ namespace UnityEngine
                 return false;
             }
         }
-
-        public static string inputString { get { return ""; } }
-
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
     }
 }

@@ -64,7 +64,6 @@ namespace UnityEngine
         public static float Log(float f, float p) { return (float)Math.Log(f, p); }
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -79,13 +78,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float lDelta = Repeat(b - a, 360f);
-            if (lDelta > 180f) lDelta -= 360f;
-            return a + lDelta * Clamp01(t);
-        }
-
         public static float InverseLerp(float a, float b, float value)
         {
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
@@ -95,13 +87,6 @@ namespace UnityEngine
         {
             if (Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
         }
 
         public static bool Approximately(float a, float b)
@@ -118,12 +103,6 @@ namespace UnityEngine
         {
             t = Repeat(t, length * 2f);
             return length - Abs(t - length);
-        }
-
-        public static float DeltaAngle(float current, float target)
-        {
-            float lDelta = Repeat(target - current, 360f);
-            return lDelta > 180f ? lDelta - 360f : lDelta;
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed = Infinity, float deltaTime = -1f)
@@ -146,15 +125,6 @@ namespace UnityEngine
                 lResult = lOriginalTarget;
                 currentVelocity = (lResult - lOriginalTarget) / deltaTime;
             }
-            return lResult;
-        }
-
-        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-
-        public static int NextPowerOfTwo(int value)
-        {
-            int lResult = 1;
-            while (lResult < value) lResult <<= 1;
             return lResult;
         }
     }

@@ -9,10 +9,6 @@ namespace UnityEngine
         internal bool m_Live;
         internal bool m_Started;
 
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)

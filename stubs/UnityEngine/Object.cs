@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
-
     public class Object
     {
         static int s_NextInstanceID = 1;
@@ -31,8 +25,6 @@ namespace UnityEngine
 
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string pName) { m_Name = pName ?? ""; }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_InstanceID; }
 

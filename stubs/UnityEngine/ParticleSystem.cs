@@ -3,29 +3,20 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        public struct EmissionModule
-        {
-            internal ParticleSystem m_System;
-            public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
-        }
-
         public struct MainModule
         {
             internal ParticleSystem m_System;
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public float simulationSpeed { get { return m_System.m_SimulationSpeed; } set { m_System.m_SimulationSpeed = value; } }
         }
 
         [SerializeField] internal float m_Duration = 5f;
         [SerializeField] internal bool m_Loop = true;
-        [SerializeField] internal bool m_EmissionEnabled = true;
         [SerializeField] internal float m_SimulationSpeed = 1f;
         bool m_Playing;
         bool m_Paused;
         double m_StartTime;
 
-        public EmissionModule emission { get { return new EmissionModule { m_System = this }; } }
         public MainModule main { get { return new MainModule { m_System = this }; } }
 
         public int particleCount { get; private set; }
@@ -41,7 +32,6 @@ namespace UnityEngine
         }
 
         public bool isPaused { get { return m_Playing && m_Paused; } }
-        public bool isStopped { get { return !isPlaying && !m_Paused; } }
 
         public void Play(bool withChildren = true)
         {

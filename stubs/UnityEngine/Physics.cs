@@ -97,55 +97,24 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        [SerializeField] float m_Mass = 1f;
-        [SerializeField] bool m_UseGravity = true;
-        [SerializeField] bool m_IsKinematic;
 
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
-        public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
-        public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
     }
 
     [Serializable]
     public struct LayerMask
     {
-        static readonly string[] kBuiltInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
         [SerializeField] int m_Mask;
 
         public int value { get { return m_Mask; } set { m_Mask = value; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
-        public static int NameToLayer(string layerName)
-        {
-            int lLayer = Array.IndexOf(kBuiltInLayers, layerName);
-            return string.IsNullOrEmpty(layerName) ? -1 : lLayer;
-        }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < kBuiltInLayers.Length ? kBuiltInLayers[layer] : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int lMask = 0;
-            foreach (string lName in layerNames)
-            {
-                int lLayer = NameToLayer(lName);
-                if (lLayer >= 0)
-                    lMask |= 1 << lLayer;
-            }
-            return lMask;
-        }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         static HashSet<KeyValuePair<Component, Component>> s_Touching = new HashSet<KeyValuePair<Component, Component>>();
 

@@ -22,23 +22,6 @@ namespace UnityEngine
             get { return (s_BuilderDepth > 0 || s_Explicit > 0) && Messages.s_CallbackDepth == 0; }
         }
 
-        internal static void FillNow(Component pComponent)
-        {
-            int lCallbackDepth = Messages.s_CallbackDepth;
-            Messages.s_CallbackDepth = 0;
-            s_Explicit++;
-            try
-            {
-                ObjectCopier.InitDefaults(pComponent);
-                Fill(pComponent);
-            }
-            finally
-            {
-                s_Explicit--;
-                Messages.s_CallbackDepth = lCallbackDepth;
-            }
-        }
-
         internal static void Fill(Object pTarget)
         {
             if (s_Depth >= kMaxDepth)

@@ -42,12 +42,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float lDot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return lDot > 0.999999f ? 0f : Mathf.Acos(lDot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float lLength = Mathf.Sqrt(Dot(q, q));
@@ -185,30 +179,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f)
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float lDot = Dot(a, b);
-            if (lDot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                lDot = -lDot;
-            }
-            if (lDot > 0.9995f)
-                return LerpUnclamped(a, b, t);
-            float lTheta = Mathf.Acos(lDot);
-            float lSin = Mathf.Sin(lTheta);
-            float lA = Mathf.Sin((1f - t) * lTheta) / lSin, lB = Mathf.Sin(t * lTheta) / lSin;
-            return new Quaternion(a.x * lA + b.x * lB, a.y * lA + b.y * lB, a.z * lA + b.z * lB, a.w * lA + b.w * lB);
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float lAngle = Angle(from, to);
-            return lAngle == 0f ? to : SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / lAngle));
         }
 
         public bool Equals(Quaternion other) { return x == other.x && y == other.y && z == other.z && w == other.w; }

@@ -12,13 +12,8 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         internal bool m_Visible;
 
-        // Seen by a camera in the last rendered frame.
-        public bool isVisible { get { return m_Visible && m_Enabled && gameObject.IsLive; } }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public bool useLightProbes { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         public Material sharedMaterial
         {
@@ -81,9 +76,6 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
 

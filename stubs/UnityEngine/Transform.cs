@@ -36,12 +36,6 @@ namespace UnityEngine
             set { m_LocalScale = value; Changed(); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return m_Parent == null ? m_LocalPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(m_LocalPosition); }
@@ -92,18 +86,6 @@ namespace UnityEngine
         {
             get { return rotation * Vector3.forward; }
             set { rotation = Quaternion.LookRotation(value); }
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            this.localPosition = localPosition;
-            this.localRotation = localRotation;
         }
 
         public Transform parent
@@ -204,14 +186,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform lChild in m_Children.ToArray())
-                lChild.SetParent(null, true);
-        }
-
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null)
@@ -223,16 +197,11 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
         public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
         public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public Vector3 TransformVector(Vector3 vector) { return localToWorldMatrix.MultiplyVector(vector); }
-        public Vector3 InverseTransformVector(Vector3 vector) { return worldToLocalMatrix.MultiplyVector(vector); }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -263,13 +232,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self)
                 axis = TransformDirection(axis);
             rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion lRotation = Quaternion.AngleAxis(angle, axis);
-            position = point + lRotation * (position - point);
-            rotation = lRotation * rotation;
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }

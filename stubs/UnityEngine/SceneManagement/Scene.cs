@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return m_BuildIndex; } }
         public string name { get { return m_BuildIndex < 0 ? "" : NameOf(m_BuildIndex); } }
-        public bool isLoaded { get { return m_BuildIndex >= 0; } }
         public bool IsValid() { return m_BuildIndex >= 0; }
-
-        public GameObject[] GetRootGameObjects() { return EngineLoop.SceneRoots().ToArray(); }
     }
 }
