@@ -22,4 +22,20 @@ public static class Transform_FindInChildren
 		}
 		return null;
 	}
+
+	/// <summary>
+	/// The T on the object named pName below pParent, remembered in pFound until it is destroyed.
+	/// </summary>
+	public static T FindNamed<T>(this Transform pParent, System.Collections.Generic.Dictionary<string, Component> pFound, string pName) where T : Component
+	{
+		string lKey = typeof(T).Name + ":" + pName;
+		Component lFound;
+		if (!pFound.TryGetValue(lKey, out lFound) || lFound == null)
+		{
+			Transform lObject = FindInChildren(pParent, pName);
+			lFound = lObject != null ? lObject.GetComponent<T>() : null;
+			pFound[lKey] = lFound;
+		}
+		return lFound as T;
+	}
 }

@@ -152,17 +152,17 @@ public class UI : SingletonMonoBehaviour<UI>
 
 	public UIPanel GetPanel(string pName)
 	{
-		return GetNamed<UIPanel>(pName);
+		return transform.FindNamed<UIPanel>(m_NamedComponents, pName);
 	}
 
 	public UISprite GetSprite(string pName)
 	{
-		return GetNamed<UISprite>(pName);
+		return transform.FindNamed<UISprite>(m_NamedComponents, pName);
 	}
 
 	public UIButton GetButton(string pName)
 	{
-		return GetNamed<UIButton>(pName);
+		return transform.FindNamed<UIButton>(m_NamedComponents, pName);
 	}
 
 	public void DisplayPanel(string pName, bool lVisible)
@@ -257,18 +257,5 @@ public class UI : SingletonMonoBehaviour<UI>
 	{
 		DoubleGemIAP = true;
 		SingletonMonoBehaviour<User>.Instance.SetSettingCloud("DoubleGemIAP", true);
-	}
-
-	private T GetNamed<T>(string pName) where T : Component
-	{
-		string lKey = typeof(T).Name + ":" + pName;
-		Component lFound;
-		if (!m_NamedComponents.TryGetValue(lKey, out lFound) || lFound == null)
-		{
-			Transform lObject = transform.FindInChildren(pName);
-			lFound = lObject != null ? lObject.GetComponent<T>() : null;
-			m_NamedComponents[lKey] = lFound;
-		}
-		return lFound as T;
 	}
 }

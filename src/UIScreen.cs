@@ -148,17 +148,17 @@ public class UIScreen : MonoBehaviour
 
 	public UILabel GetLabel(string pName)
 	{
-		return GetNamed<UILabel>(pName);
+		return transform.FindNamed<UILabel>(m_NamedComponents, pName);
 	}
 
 	public UIButton GetButton(string pName)
 	{
-		return GetNamed<UIButton>(pName);
+		return transform.FindNamed<UIButton>(m_NamedComponents, pName);
 	}
 
 	public UIPanel GetPanel(string pName)
 	{
-		return GetNamed<UIPanel>(pName);
+		return transform.FindNamed<UIPanel>(m_NamedComponents, pName);
 	}
 
 	public void DisplayPanel(string pName, bool lVisible)
@@ -170,19 +170,6 @@ public class UIScreen : MonoBehaviour
 			return;
 		}
 		lPanel.gameObject.SetActive(lVisible);
-	}
-
-	private T GetNamed<T>(string pName) where T : Component
-	{
-		string lKey = typeof(T).Name + ":" + pName;
-		Component lFound;
-		if (!m_NamedComponents.TryGetValue(lKey, out lFound) || lFound == null)
-		{
-			Transform lObject = transform.FindInChildren(pName);
-			lFound = lObject != null ? lObject.GetComponent<T>() : null;
-			m_NamedComponents[lKey] = lFound;
-		}
-		return lFound as T;
 	}
 
 	/// <summary>

@@ -26,7 +26,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly List<string> s_PropertyNames = new List<string>();
 
         internal Shader() { }
 
@@ -41,8 +40,6 @@ namespace UnityEngine
             }
             return lShader;
         }
-
-        internal static string PropertyName(int pID) { return s_PropertyNames[pID]; }
     }
 
     public sealed class ShaderVariantCollection : Object
@@ -97,14 +94,10 @@ namespace UnityEngine
         }
 
         public bool HasProperty(string name) { return m_Properties.ContainsKey(name); }
-        public bool HasProperty(int nameID) { return HasProperty(Shader.PropertyName(nameID)); }
 
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.PropertyName(nameID), value); }
         public float GetFloat(string name) { return Get(name, 0f); }
-        public float GetFloat(int nameID) { return GetFloat(Shader.PropertyName(nameID)); }
         public void SetColor(string name, Color value) { m_Properties[name] = value; }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.PropertyName(nameID), value); }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }

@@ -81,7 +81,6 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Drop();
             Debug.unityLogger.logHandler = new ConsoleLogHandler();
-            Analytics.Analytics.Clear();
             Application.targetFrameRate = -1;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Messages.s_CallbackDepth = 0;

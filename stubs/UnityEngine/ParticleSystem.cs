@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.ParticleSystem: no particles are drawn; play state, emitted counts and module settings are kept.
+// Stands in for UnityEngine.ParticleSystem: no particles are drawn; play state, emitted counts and settings are kept.
 namespace UnityEngine
 {
     public class ParticleSystem : Component

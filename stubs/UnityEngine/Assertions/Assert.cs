@@ -1,6 +1,4 @@
-// Stands in for UnityEngine.Assertions.Assert: a failed check throws AssertionException.
-using System;
-
+// Stands in for UnityEngine.Assertions: the game imports the namespace and calls none of it.
 namespace UnityEngine.Assertions
 {
     public static class Assert
