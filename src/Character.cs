@@ -272,6 +272,12 @@ public partial class Character : UISingletonScreen<Character>
         ExitMenu();
     }
 
+    // Back leaves the screen as the home tab does.
+    protected override void BackButton()
+    {
+        ExitMenu();
+    }
+
     //-------------------------------------------------------------------------
     //	Description : 
     //  Param       : void

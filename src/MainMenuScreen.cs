@@ -40,4 +40,9 @@ public class MainMenuScreen : UISingletonScreen<MainMenuScreen>
 		HideMenu();
 		SingletonMonoBehaviour<GameController>.Instance.GameIntro();
 	}
+
+	// Back stays on the main menu, the screen under every other.
+	protected override void BackButton()
+	{
+	}
 }

@@ -82,6 +82,11 @@ public class SaveMeGemsPopup : UIScreen
         m_Delegate.OnCancelled();
     }
 
+    protected override void BackButton()
+    {
+        CancelCallback();
+    }
+
     private void OnPurchaseSuccess(StoreItem lItem)
     {
         HideMenu();
