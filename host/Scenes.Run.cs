@@ -48,7 +48,8 @@ public static partial class Scenes
         Set(lPickups, "m_DoubleJumpTransform", lRunner.m_MiderelTransform);
 
         BuildHud(pUI);
-        Child<PauseMenu>(pUI.transform);
+        PauseMenu lPause = Child<PauseMenu>(pUI.transform);
+        Part<UIButton>(lPause.transform, "Exit").onClick.Add(new EventDelegate(lPause, "Callback_ExitGame"));
         BuildRunEnd(pUI);
     }
 

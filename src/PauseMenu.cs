@@ -19,6 +19,19 @@ public class PauseMenu : UISingletonScreen<PauseMenu>
 		Time.timeScale = 1f;
 	}
 
+	/// <summary>
+	/// Leaves the run; back in the main menu state, the main menu shows as after a run's end.
+	/// </summary>
+	public void Callback_ExitGame()
+	{
+		Callback_Resume();
+		SingletonMonoBehaviour<GameController>.Instance.BeginExitGame(() =>
+		{
+			UIScreen.ClearStack();
+			UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
+		});
+	}
+
 	protected override void BackButton()
 	{
 		Callback_Resume();
