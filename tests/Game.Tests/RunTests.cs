@@ -194,6 +194,51 @@ public class RunTests : StartTest
     }
 
     [Fact]
+    public void ThePauseMenusExitLeavesTheRunForTheMainMenuAndANewRunPlays()
+    {
+        Boot();
+        List<GameController.State> lStates = new List<GameController.State>();
+        StartRun();
+        Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
+        Run("wait 2", "pause", "resume", "press PauseMenu/Exit", "wait 0.5");
+        Assert.Equal(new List<GameController.State> { GameController.State.ExitGame, GameController.State.MainMenu }, lStates);
+        Assert.Same(UISingletonScreen<MainMenuScreen>.Instance, Assert.Single(UIScreen.Stack));
+        Assert.Equal(1f, Time.timeScale);
+
+        StartRun();
+        float lZ = Runner.transform.position.z;
+        Run("wait 1");
+        Assert.True(Runner.transform.position.z > lZ + 5f);
+    }
+
+    [Fact]
+    public void BackKeepsTheMainMenuCancelsTheGemOfferAndLeavesTheOutfitScreenAsHome()
+    {
+        Boot();
+        Run("key Escape");
+        Assert.Same(UISingletonScreen<MainMenuScreen>.Instance, Assert.Single(UIScreen.Stack));
+
+        // An outfit bought and then left by back is equipped and saved; the screen shows one preview again
+        User.Instance.SetSettingCloud("Currency_Coins", 6000);
+        Run("press Character.ShowOutfitScreen", "wait 2", "press Outfit_1000802", "wait 2", "press Character.Item_BuyCallback", "key Escape", "wait 1");
+        string lOutfit;
+        User.Instance.GetSetting("Outfit_Outfit", out lOutfit);
+        Assert.Equal("hugocharacter_adventurer_outfit", lOutfit);
+        Run("press Character.ShowOutfitScreen", "wait 2");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<CharacterHandler>(), h => h.name == "UICharacter");
+        Run("key Escape", "wait 1");
+
+        // Too few gems for save me: back on the gem offer lets the countdown end the run
+        User.Instance.SetSettingCloud("Currency_Gems", 0);
+        StartRun();
+        Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600);
+        Run("wait 0.5", "press SaveMeScreen.SaveMeWithGems");
+        Assert.IsType<SaveMeGemsPopup>(UIScreen.TopScreen);
+        Run("key Escape");
+        Until(() => Game.state == GameController.State.MainMenu, 300);
+    }
+
+    [Fact]
     public void TheCraftedPickupTutorialHoldsTheIntroUntilThePickupIsUsed()
     {
         Boot();
