@@ -64,7 +64,7 @@ public class DiscountPopup : UIScreen, MessageScreens.IMessage
 		StoreItemTile tile = ((GameObject)GameObject.Instantiate(m_StoreItemTilePrefab.gameObject)).GetComponent<StoreItemTile>()	;
 		tile.Init(m_SaleData.SelectedDiscountView.DiscountItem, 
 		          StoreManager.Instance.GetStoreFrontByItemId(((ClientStoreItem)m_SaleData.SelectedDiscountView.DiscountItem).ItemId).Name, 
-		          (lStoreItem) => OnPurchase());
+		          (lStoreItem) => HideMenu());
 		UIUtil.SetLayerRecursive(tile.gameObject, m_Grid.gameObject.layer);	
 		Generic.ObjectAttach(tile.transform, m_Grid.transform);
 		m_Grid.Reposition();		
