@@ -136,7 +136,7 @@ public class Commands
         GameObject lObject = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
             .FirstOrDefault(g => g.name == lParts[0]);
         Transform lWidget = lObject == null ? null : lParts.Length > 1 ? lObject.transform.Find(lParts[1]) : lObject.transform;
-        if (lWidget == null)
+        if (lWidget == null || !lWidget.gameObject.activeInHierarchy)
         {
             m_Out.WriteLine("press: no active " + pPath);
             return;

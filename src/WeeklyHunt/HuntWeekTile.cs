@@ -132,9 +132,8 @@ namespace WeeklyHunt
 
         public void OnCollectCallback()
         {
-            SingletonMonoBehaviour<WeeklyHuntMgr>.Instance.CollectReward(m_TargetWeek);
-            // Refreshes the button from the week's state after the manager handles the claim.
-            UpdateCollectButton();
+            // The button refreshes once the prize page's collect marks the week rewarded.
+            SingletonMonoBehaviour<WeeklyHuntMgr>.Instance.CollectReward(m_TargetWeek, UpdateCollectButton);
         }
 
         private void Update()

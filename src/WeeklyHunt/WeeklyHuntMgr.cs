@@ -460,7 +460,7 @@ namespace WeeklyHunt
 				}
 			}
 		}
-		public void CollectReward(HuntWeek lWeek)
+		public void CollectReward(HuntWeek lWeek, Action lOnRewarded)
 		{
 			PrizeInstance reward = null;
 			switch (lWeek.Reward.Type)
@@ -506,7 +506,7 @@ namespace WeeklyHunt
 				// again.
 				MysteryBoxRewardsPage.Instance.AddPendingMysteryBoxPrize(
 					reward,
-					() => MarkWeekAsRewarded(lWeek),
+					() => { MarkWeekAsRewarded(lWeek); lOnRewarded(); },
 					lWeek.Reward.Type != eRewardType.MysteryBox,
 					pickup.m_AudioOnPickedUp.GetClip());
 				MysteryBoxRewardsPage.Instance.ShowMenu();
