@@ -29,7 +29,7 @@ public static partial class Scenes
         DiscountPopup lDiscount = Child<DiscountPopup>(lUI);
         Set(lDiscount, "m_StoreItemTilePrefab", lTile);
 
-        Child<MysteryBoxRewardsPage>(lUI);
+        Group(Child<MysteryBoxRewardsPage>(lUI), "m_PrizeRoot", "m_PrizeLabel");
         Child<DoubleGemsPopup>(lUI);
 
         // The daily reward popup: one tile a day of the streak, each with its day label, state
