@@ -152,6 +152,18 @@ public class StoreTests : StartTest
         Run("key Escape");
         Restart();
         Assert.Null(Object.FindObjectOfType<DiscountPopup>());
+
+        // Group B's popup sells the score boost at half price: one press buys it once and closes it
+        SaveGroup(1);
+        Player.SetSetting("DiscountPopup.LastShown", "");
+        Player.SetSettingCloud("Currency_Coins", 1000);
+        int lBoosts = Setting("Boost_BoostScore");
+        Restart();
+        Assert.Contains("m_ItemName: Store_BoostScore", Screen());
+        PressBuy("BoostScore");
+        Assert.Equal(500, Setting("Currency_Coins"));
+        Assert.Equal(lBoosts + 1, Setting("Boost_BoostScore"));
+        Assert.Null(Object.FindObjectOfType<DiscountPopup>());
     }
 
     // J15: the group drawn is kept; group A swaps in the hard-discounted twins, group B lowers a price.
@@ -186,17 +198,20 @@ public class StoreTests : StartTest
     public void PromotionEndsAtItsEndTimeAndItsDiscountIsRemoved()
     {
         Boot();
-        // The server's config: the launch promotion, in group B, ends in half a second.
+        // The server's config: the launch promotion, in group B, ends in five seconds, a margin that a
+        // slow machine still meets before the first checks.
+        DateTime lEnd = DateTime.Now.AddSeconds(5);
         Dictionary<string, object> lConfig = Field<Dictionary<string, object>>(HTR2GlobalConfig.Instance, "m_Values");
         Dictionary<string, object> lPromotion = (Dictionary<string, object>)((List<object>)((Dictionary<string, object>)lConfig["DiscountMgr"])["Promotions"])[0];
         lPromotion["Name"] = "ShortPromotion";
-        lPromotion["EndDateLocal"] = new DateTimeOffset(DateTime.SpecifyKind(DateTime.Now.AddSeconds(0.5), DateTimeKind.Unspecified), TimeSpan.Zero).ToUnixTimeMilliseconds();
+        lPromotion["EndDateLocal"] = new DateTimeOffset(DateTime.SpecifyKind(lEnd, DateTimeKind.Unspecified), TimeSpan.Zero).ToUnixTimeMilliseconds();
         ((Dictionary<string, object>)((List<object>)lPromotion["ABTests"])[0])["Weight"] = 0L;
         typeof(HTR2GlobalConfig).GetMethod("OnStaticDataUpdated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(HTR2GlobalConfig.Instance, new object[] { null, lConfig });
         m_Commands.Step(2);
         Assert.Contains("ShortPromotion", DiscountManager.Instance.ActivePromotions.Select(p => p.Name));
         Assert.Equal(500, ((CoinPackage)Item("BoostScore").Costs[0]).decryptedCoins);
-        System.Threading.Thread.Sleep(600);
+        // Sleeps only until the end time has passed.
+        System.Threading.Thread.Sleep(Math.Max(0, (int)(lEnd - DateTime.Now).TotalMilliseconds) + 1);
         m_Commands.Step(1);
         Assert.DoesNotContain("ShortPromotion", DiscountManager.Instance.ActivePromotions.Select(p => p.Name));
         Assert.False(Item("BoostScore").IsDiscounted);

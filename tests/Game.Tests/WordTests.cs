@@ -164,6 +164,13 @@ public class WordTests : StartTest
         Run("press MysteryBoxRewardsPage.CollectCallback", "wait 0.5");
         Assert.Equal(lCoins + 2500, Coins());
         Assert.True(lWeek.RewardCollected);
+        // The tile shows it collected, and pressing its Collect again pays nothing
+        HuntWeekSubTile lTile = GameObject.Find("HuntWeekTile 1").transform.Find("Active").GetComponent<HuntWeekSubTile>();
+        Assert.True(lTile.m_CompleteSprite.gameObject.activeSelf);
+        Assert.False(lTile.m_CollectButton.gameObject.activeSelf);
+        Run("press HuntWeekTile 1/Active/Collect", "wait 0.5");
+        Assert.DoesNotContain("MysteryBoxRewardsPage", Screen());
+        Assert.Equal(lCoins + 2500, Coins());
         // Collected once: the page lets the player go on and is not needed at the next run's end
         Assert.True(Field<GameObject>(HuntEndFlowPage.Instance, "m_ContinueButtonRoot").activeSelf);
         Assert.False(HuntEndFlowPage.Instance.NeedToShow());
