@@ -148,7 +148,7 @@ public class StoreTests : StartTest
         BootPastTutorial(0, false);
         Assert.Same(Object.FindObjectOfType<DiscountPopup>(), UIScreen.TopScreen);
         string lShown = Screen();
-        Assert.True(lShown.Contains("m_ItemName: Store_coinspack1b") || lShown.Contains("m_ItemName: Store_gemspack1b"), lShown);
+        Assert.True(lShown.Contains("m_ItemName: Handful of Coins") || lShown.Contains("m_ItemName: Handful of Gems"), lShown);
         Run("key Escape");
         Restart();
         Assert.Null(Object.FindObjectOfType<DiscountPopup>());
@@ -251,7 +251,7 @@ public class StoreTests : StartTest
         Run("press DailyRewardPopup.CollectRewardCallback");
         MysteryBoxRewardsPage lPage = MysteryBoxRewardsPage.Instance;
         Assert.Same(lPage, UIScreen.TopScreen);
-        Assert.Contains("m_BoxLabel: MysteryBox_Tier1", Screen());
+        Assert.Contains("m_BoxLabel: Mystery Box", Screen());
         Run("press MysteryBoxRewardsPage.OpenBoxCallback");
         string lPrize = Field<UILabel>(lPage, "m_PrizeLabel").text;
         int lCoins = Setting("Currency_Coins"), lGems = Setting("Currency_Gems"), lBoosts = Setting("Boost_BoostStart") + Setting("Boost_BoostScore");
@@ -272,7 +272,7 @@ public class StoreTests : StartTest
         Assert.Equal(0, Setting("Currency_Gems"));
         Assert.Same(MysteryBoxRewardsPage.Instance, UIScreen.TopScreen);
         Assert.True(MysteryBoxRewardsPage.Instance.m_Popup);
-        Assert.Contains("m_BoxLabel: MysteryBox_Tier2", Screen());
+        Assert.Contains("m_BoxLabel: Super Mystery Box", Screen());
         PressBuy("MysteryBox2");
         Assert.Same(NeedMoreCurrencyPopup.Instance, UIScreen.TopScreen);
     }
