@@ -63,7 +63,12 @@ public static partial class Scenes
         Child<UIPanel>(lUITransform, true, "Fade");
         Child<UISprite>(lUITransform, true, "ManagedSprite Fade").gameObject.AddComponent<TweenAlpha>();
         lUI.m_MainFade = Child<ScreenFade>(lUITransform, true);
-        Child<LoadingScreen>(lUITransform);
+        LoadingScreen lLoading = Child<LoadingScreen>(lUITransform);
+        ClippedProgressBar lLoadingBar = Part<ClippedProgressBar>(lLoading.transform, "ProgressBar");
+        Set(lLoadingBar, "m_Fill", Part<UISprite>(lLoadingBar.transform, "Fill"));
+        // Fast enough to be full when the load's last steps come a few frames apart
+        Set(lLoadingBar, "m_Speed", 5f);
+        Set(lLoading, "progressBar", lLoadingBar);
         Child<MainMenuScreen>(lUITransform);
         // Shared by every area: the wait panel and the simple and yes/no messages.
         Part<UIPanel>(lUITransform, "Wait").gameObject.SetActive(false);

@@ -32,6 +32,10 @@ public class BootTests : StartTest
         Assert.NotNull(SingletonMonoBehaviour<Scylla>.Instance.TrackController);
         Assert.NotNull(SingletonMonoBehaviour<TrolleyManager>.Instance.TrolleyHandler);
         Assert.Contains("screens: MainMenuScreen", Screen());
+        // The loading screen showed a hint's text and its bar's fill followed the load
+        LoadingScreen lLoading = UISingletonScreen<LoadingScreen>.Instance;
+        string lHint = Field<UILabel>(lLoading, "m_HintLabel").text;
+        Assert.True(!string.IsNullOrEmpty(lHint) && !lHint.StartsWith("Hint_") && Field<UISprite>(Field<ClippedProgressBar>(lLoading, "progressBar"), "m_Fill").fillAmount > 0f, lHint);
     }
 
     [Fact]
