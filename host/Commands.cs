@@ -128,7 +128,8 @@ public class Commands
 
     /// <summary>
     /// A button that runs no named handler (a list's item, a tile): the live widget at the object
-    /// path gets NGUI's OnClick, as the UI camera sends it on a tap.
+    /// path gets NGUI's OnClick, as the UI camera sends it on a tap, and, where it has a collider,
+    /// Unity's mouse messages for a touch on it.
     /// </summary>
     void PressWidget(string pPath)
     {
@@ -141,7 +142,14 @@ public class Commands
             m_Out.WriteLine("press: no active " + pPath);
             return;
         }
-        lWidget.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        bool lCollider = lWidget.GetComponent<Collider>() != null || lWidget.GetComponent<Collider2D>() != null;
+        foreach (string lMessage in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton", "OnClick" })
+        {
+            if (lCollider || lMessage == "OnClick")
+            {
+                lWidget.gameObject.SendMessage(lMessage, null, SendMessageOptions.DontRequireReceiver);
+            }
+        }
         Step(1);
     }
 

@@ -151,6 +151,8 @@ public static partial class Scenes
         Set(lTile, "m_Craftable", null);
         Set(lTile, "m_CountLabel", Part<UILabel>(lTile.transform, "Count"));
         lTile.gameObject.AddComponent<MiderelDragDropCraftableTile>().cloneOnDrag = true;
+        // The tile prefab's collider (the one DisableDragging removes): a touch on it sends OnMouseDown
+        lTile.gameObject.AddComponent<BoxCollider2D>();
         Set(lInventory, "m_TileTemplate", lTile);
         return lInventory;
     }
