@@ -218,6 +218,42 @@ public class CraftingTests : StartTest
         Assert.Equal("IronChunk", ((CraftableTileBase)GameObject.Find("Slot0").GetComponent<MiderelCraftableTile3D>()).Craftable.Type.Identifier);
     }
 
+    static int Shown(string pCraftable)
+    {
+        return ((CraftableTileBase)GameObject.Find("Tile_" + pCraftable).GetComponent<MiderelCraftableTile>()).Craftable.Quantity;
+    }
+
+    [Fact]
+    public void TapsOnTilesAskForMineralsTakeIngredientsBackAndCraft()
+    {
+        OpenWithMinerals("IronChunk", "GlowingMushroom", "MysticWater");
+
+        // None of a mineral: its pack costs gems, and the top-up's real-money purchase is declined
+        Run("press Tile_SeaShell", "wait 1");
+        Assert.Contains("m_Msg: Do you want more Sea Shells?", Screen());
+        Run("press NeedMoreMineralsPopup.Purchase", "press NeedMoreCurrencyPopup.Purchase", "wait 0.5");
+        Assert.Contains("PaymentDeclined", m_Out.ToString());
+        Assert.Contains("m_MessageLabel: The purchase could not be completed.", Screen());
+        Assert.Equal(0, Count("SeaShell"));
+        Run("key Escape", "key Escape", "key Escape");
+        Assert.Same(CraftingPage.Instance, UIScreen.TopScreen);
+
+        // An ingredient on the table goes back to the inventory
+        Run("drag Tile_IronChunk Slot0");
+        Assert.Equal(0, Shown("IronChunk"));
+        Run("press Slot0");
+        Assert.Equal(1, Shown("IronChunk"));
+        Assert.DoesNotContain("Slot0Count", Screen());
+
+        // The reward tile crafts what the table holds
+        Run("drag Tile_IronChunk Slot0", "drag Tile_GlowingMushroom Slot1", "drag Tile_MysticWater Slot2");
+        Run("press Reward", "wait 2");
+        Assert.Contains("You discovered a new recipe: Magnet Starter!", Screen());
+        Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
+        Assert.Equal("StartMagnet1", Manager.NextPending.RecipeName);
+        Assert.Equal(0, Count("IronChunk"));
+    }
+
     static CraftableInstance[] Ingredients(params object[] pPairs)
     {
         CraftableInstance[] lSet = new CraftableInstance[pPairs.Length / 2];
