@@ -159,7 +159,7 @@ public class StoreTests : StartTest
         Player.SetSettingCloud("Currency_Coins", 1000);
         int lBoosts = Setting("Boost_BoostScore");
         Restart();
-        Assert.Contains("m_ItemName: Store_BoostScore", Screen());
+        Assert.Contains("m_ItemName: Score Boost", Screen());
         PressBuy("BoostScore");
         Assert.Equal(500, Setting("Currency_Coins"));
         Assert.Equal(lBoosts + 1, Setting("Boost_BoostScore"));
