@@ -114,6 +114,8 @@ public static partial class Scenes
             lTileLayout.m_Sprite = Part<UISprite>(lTileLayout.transform, "Icon");
             Set(lTile, lLayout, lTileLayout);
         }
+        // A tap on the tile uses its pickup
+        lTile.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(lTile, "OnButtonPressed"));
         Set(lCrafting, "m_TilePrefab", lTile);
         lHud.m_CraftingHud = lCrafting;
         MiderelCraftablePickup[] lOrder = (MiderelCraftablePickup[])Get(lCrafting, "m_PickupOrder");

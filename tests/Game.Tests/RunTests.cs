@@ -166,7 +166,7 @@ public class RunTests : StartTest
         Until(() => UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud.IsVisible, 600);
 
         // The first tile is the start boost: pressed in the intro, it waits for the run
-        Run("press CraftedPickupHudTile.OnButtonPressed");
+        Run("press BoostStart (MiderelCraftablePickup)");
         Assert.Equal(GameController.State.Intro, Game.state);
         Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
         Until(() => Game.state == GameController.State.Endless, 300);
@@ -176,19 +176,18 @@ public class RunTests : StartTest
         Assert.True(lGauge.gameObject.activeSelf && lGauge.Find("Start1").gameObject.activeSelf);
         Assert.False(lGauge.Find("Start2").gameObject.activeSelf);
 
-        CraftedPickupHud lHud = UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud;
-        MiderelCraftablePickup[] lOrder = Field<MiderelCraftablePickup[]>(lHud, "m_PickupOrder");
-        lHud.GetPickupTile(lOrder[1]).OnButtonPressed();
+        Run("press BoostScore (MiderelCraftablePickup)");
         Assert.True(lGauge.Find("Score1").gameObject.activeSelf);
         Assert.Equal(3, Runner.CurrentScoreMultiplier);
-        lHud.GetPickupTile(lOrder[2]).OnButtonPressed();
+        Assert.Equal(0, Setting("Boost_BoostScore"));
+        Run("press StartMagnet1 (MiderelCraftablePickup)");
         Assert.True(PickupManager.Instance.Magnet);
         Assert.Contains(ePickups.Magnet, Bars());
 
         Assert.Equal(1, Setting("Boost_BoostStart"));
         Assert.Equal(0, Setting("CraftedPickup_StartMagnet1"));
         Run("wait 5");
-        Assert.False(lHud.IsVisible);
+        Assert.False(UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud.IsVisible);
         Until(() => !lGauge.gameObject.activeSelf, 150);
         Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
     }
@@ -206,9 +205,8 @@ public class RunTests : StartTest
         Assert.Equal(GameController.State.Intro, Game.state);
         Assert.True(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
 
-        CraftedPickupHud lHud = UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud;
-        lHud.GetPickupTile(Field<MiderelCraftablePickup[]>(lHud, "m_PickupOrder")[2]).OnButtonPressed();
-        Run("wait 0.1");
+        // The highlighted copy of the magnet tile over the fade
+        Run("press CraftedPickupTutorialFade/StartMagnet1 (MiderelCraftablePickup)(Clone)", "wait 0.1");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CraftedPickupHudTutorial.Instance.ShowTutorialNextRun);
         Assert.False(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
