@@ -71,8 +71,10 @@ public static partial class Scenes
         Set(lGoals, "m_CompletedDisplay", lCompleted);
         Set(lGoals, "m_MissionPage", Child<MissionsPage>(lGoals.transform, true));
         Child<VariableSegmentedProgress>(lGoals.transform, true);
-        // Paying the goals' points may raise the speed level, which a popup announces
-        Child<SpeedLevelUpgradePopup>(pUI.transform);
+        // Paying the goals' points may raise the speed level, which a popup announces with the
+        // level's name, icon and gauge (the placeholders of its QuestSpeedLevel's fields)
+        SpeedLevelUpgradePopup lSpeedUp = Child<SpeedLevelUpgradePopup>(pUI.transform);
+        Set(lSpeedUp, "m_QuestSpeedLevel", Part<QuestSpeedLevel>(lSpeedUp.transform, "QuestSpeedLevel"));
         Child<HuntEndFlowPage>(pUI.transform);
         Child<BossUnlockEndScreen>(pUI.transform);
     }

@@ -337,7 +337,8 @@ namespace UnityEngine
         {
             pComponent.m_Destroyed = true;
             MonoBehaviour lBehaviour = pComponent as MonoBehaviour;
-            if (lBehaviour == null)
+            // A reference test: the component already counts as destroyed, so it equals null
+            if ((object)lBehaviour == null)
                 return;
             lBehaviour.m_Live = false;
             s_Behaviours.Remove(lBehaviour);

@@ -221,6 +221,7 @@ public class RunTests : StartTest
         Game.OnDidBeginState += (pOld, pNew) => lStates.Add(pNew);
         StartRun();
         MissionManager.Instance.IncrementMissionScore(Mission.EObjectiveType.k_collectCoins, 45);
+        MissionManager.Instance.IncrementMissionScore(Mission.EObjectiveType.k_collectPickups, 3);
 
         // No jump at the tutorial's hurdle: the runner dies, and a new player is given gems
         Until(() => UIScreen.TopScreen == UISingletonScreen<SaveMeScreen>.Instance, 600);
@@ -241,11 +242,15 @@ public class RunTests : StartTest
         Assert.Contains("screens: GoalsEndFlowInner", Screen());
         Assert.Equal(5, Setting("Currency_Coins"));
 
-        Run("press GoalsEndScreen.Next", "wait 1", "press GoalsEndScreen.Next", "press GoalsEndScreen.Next");
+        // Skipped while a point ball flies: the rest is paid at once, which raises the speed level
+        Run("press GoalsEndScreen.Next", "wait 0.4", "press GoalsEndScreen.Next", "wait 1");
+        Assert.Contains("m_LevelName: Speed level 2", Screen());
+        Run("press GoalsEndScreen.Next", "press SpeedLevelUpgradePopup.Close");
+        Assert.DoesNotContain("Exception", m_Out.ToString());
         Assert.Equal(new List<GameController.State> { GameController.State.Intro, GameController.State.Endless, GameController.State.Death,
             GameController.State.Endless, GameController.State.Death, GameController.State.Result, GameController.State.MainMenu }, lStates);
         Assert.Contains("screens: MainMenuScreen", Screen());
-        Assert.Equal(1, MissionManager.Instance.CurrentScore);
+        Assert.Equal(2, MissionManager.Instance.CurrentLevel);
         StartRun();
     }
 
