@@ -121,9 +121,16 @@ namespace ResourceMan
 		/// <summary>
 		/// A reference member's value is the path of an object under the component's own ("." for
 		/// itself); the member gets that object, its transform or its component of the member's type.
+		/// A data asset (ScriptableObject) member's value is the asset's JSON.
 		/// </summary>
 		private static object Parse(string pValue, Type pType, Component pOwner)
 		{
+			if (typeof(ScriptableObject).IsAssignableFrom(pType))
+			{
+				ScriptableObject lAsset = ScriptableObject.CreateInstance(pType);
+				JsonUtility.FromJsonOverwrite(pValue, lAsset);
+				return lAsset;
+			}
 			if (typeof(UnityEngine.Object).IsAssignableFrom(pType))
 			{
 				Transform lTransform = pValue == "." ? pOwner.transform : pOwner.transform.Find(pValue);

@@ -214,6 +214,20 @@ public class RunTests : StartTest
     }
 
     [Fact]
+    public void ARunInTheForestFindsItsMineralForCrafting()
+    {
+        Boot();
+        CraftingTutorial.Instance.TutorialComplete = true;
+        MiderelCraftingManager lCrafting = MiderelCraftingManager.Instance;
+        StartRun();
+        Until(() => lCrafting.GetCraftableInventoryCount(lCrafting.FindCraftable("IronChunk")) == 1, 300);
+
+        Restart();
+        Run("press CraftingPage.ShowMenu", "wait 1");
+        Assert.Contains("Count: 1", Screen());
+    }
+
+    [Fact]
     public void DeathOffersSaveMeAndTheRunEndsThroughTheEndPages()
     {
         Boot();
