@@ -1,5 +1,4 @@
 // Stand-in for NGUI's NGUITools: adding children, finding components and cameras, playing UI sounds.
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class NGUITools
@@ -90,36 +89,5 @@ public static class NGUITools
 		mSoundSource.pitch = pitch;
 		mSoundSource.PlayOneShot(clip, volume);
 		return mSoundSource;
-	}
-
-	internal static List<Transform> GetLayoutChildren(Transform parent, bool activeOnly)
-	{
-		List<Transform> lList = new List<Transform>();
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			Transform lChild = parent.GetChild(i);
-			if (!activeOnly || lChild.gameObject.activeSelf)
-			{
-				lList.Add(lChild);
-			}
-		}
-		return lList;
-	}
-
-	/// <summary>Sorts layout children: 1 by name, 2 left to right, 3 top to bottom; 0 keeps their order.</summary>
-	internal static void SortLayoutChildren(List<Transform> list, int sorting)
-	{
-		switch (sorting)
-		{
-		case 1:
-			list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-			break;
-		case 2:
-			list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-			break;
-		case 3:
-			list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-			break;
-		}
 	}
 }

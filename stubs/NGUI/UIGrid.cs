@@ -2,70 +2,25 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+public class UIGrid : UIWidgetContainer
 {
-	public delegate void OnReposition();
-
 	public enum Arrangement
 	{
 		Horizontal,
 		Vertical,
 	}
 
-	public enum Sorting
-	{
-		None,
-		Alphabetic,
-		Horizontal,
-		Vertical,
-	}
-
 	public Arrangement arrangement = Arrangement.Horizontal;
-	public Sorting sorting = Sorting.None;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool hideInactive = true;
-	public OnReposition onReposition;
-
-	private bool mReposition = false;
-
-	public bool repositionNow
-	{
-		set
-		{
-			if (value)
-			{
-				mReposition = true;
-				enabled = true;
-			}
-		}
-	}
-
-	protected virtual void Start()
-	{
-		Reposition();
-		enabled = false;
-	}
 
 	protected virtual void Update()
 	{
-		if (mReposition)
-		{
-			Reposition();
-		}
-		enabled = false;
+		RepositionIfAsked();
 	}
 
-	/// <summary>The children to lay out (active ones only when hideInactive), sorted as set.</summary>
-	public List<Transform> GetChildList()
-	{
-		List<Transform> lList = NGUITools.GetLayoutChildren(transform, hideInactive);
-		NGUITools.SortLayoutChildren(lList, (int)sorting);
-		return lList;
-	}
-
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> lList = GetChildList();

@@ -2,70 +2,25 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
-	public delegate void OnReposition();
-
 	public enum Direction
 	{
 		Down,
 		Up,
 	}
 
-	public enum Sorting
-	{
-		None,
-		Alphabetic,
-		Horizontal,
-		Vertical,
-	}
-
 	public int columns = 0;
 	public Direction direction = Direction.Down;
-	public Sorting sorting = Sorting.None;
-	public bool hideInactive = true;
 	public Vector2 padding = Vector2.zero;
-	public OnReposition onReposition;
-
-	private bool mReposition = false;
-
-	public bool repositionNow
-	{
-		set
-		{
-			if (value)
-			{
-				mReposition = true;
-				enabled = true;
-			}
-		}
-	}
-
-	protected virtual void Start()
-	{
-		Reposition();
-		enabled = false;
-	}
 
 	protected virtual void LateUpdate()
 	{
-		if (mReposition)
-		{
-			Reposition();
-		}
-		enabled = false;
-	}
-
-	/// <summary>The children to lay out (active ones only when hideInactive), sorted as set.</summary>
-	public List<Transform> GetChildList()
-	{
-		List<Transform> lList = NGUITools.GetLayoutChildren(transform, hideInactive);
-		NGUITools.SortLayoutChildren(lList, (int)sorting);
-		return lList;
+		RepositionIfAsked();
 	}
 
 	/// <summary>Columns of the widest child in them, rows of the tallest; with no column count everything is one row.</summary>
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> lList = GetChildList();
