@@ -30,7 +30,11 @@ public static partial class Scenes
         Set(lTable, "m_InventoryDisplay", lInventory);
 
         CraftingSubPage lCraftingPage = Part<CraftingSubPage>(lWindow.transform, "CraftingSubPage");
-        GameObject lCraftButton = Part<UIButton>(lCraftingPage.transform, "CraftButton").gameObject;
+        // The craft button shows once three ingredients are on the table
+        UIButton lCraft = Part<UIButton>(lCraftingPage.transform, "CraftButton");
+        lCraft.onClick.Add(new EventDelegate(lCraftingPage, "CraftButtonCallback"));
+        GameObject lCraftButton = lCraft.gameObject;
+        lCraftButton.SetActive(false);
         Set(lCraftingPage, "m_CraftButton", lCraftButton);
         Set(lCraftingPage, "m_TimerGroup", Part<UIWidget>(lCraftingPage.transform, "Timer").gameObject);
         Set(lCraftingPage, "m_SkipGroup", Part<UIButton>(lCraftingPage.transform, "Timer/Skip").gameObject);

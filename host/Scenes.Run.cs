@@ -71,6 +71,11 @@ public static partial class Scenes
         Set(lCompleted, "m_CardPrefab", Resources.Load<MissionCard>("Scene/MissionCard"));
         Set(lGoals, "m_CompletedDisplay", lCompleted);
         Set(lGoals, "m_MissionPage", Child<MissionsPage>(lGoals.transform, true));
+        // The completed cards slide in; at the slide's end the points are paid
+        TweenPosition lIntro = Part<TweenPosition>(lGoals.transform, "CompletedSlide");
+        lIntro.enabled = false;
+        lIntro.onFinished.Add(new EventDelegate(lGoals, "IntroComplete"));
+        Set(lGoals, "m_CompletedTween", lIntro);
         Child<VariableSegmentedProgress>(lGoals.transform, true);
         // Paying the goals' points may raise the speed level, which a popup announces with the
         // level's name, icon and gauge (the placeholders of its QuestSpeedLevel's fields)

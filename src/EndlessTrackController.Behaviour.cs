@@ -294,9 +294,17 @@ public class EndlessTrackController : MonoBehaviour, ITrackController
 	{
 		List<Context> lContexts = new List<Context>();
 		lContexts.Add(pTheme.GetThemeContext(themePackage));
-		if (!pTheme.isTransition && pTheme.GetSubTheme(themePackage).themeContextAlt.count > 0)
+		// Every sub-theme of the theme: a sub-theme change keeps the theme's pools
+		EndlessSubTheme[] lSubThemes = pTheme.isTransition ? new EndlessSubTheme[0] : pTheme.GetTheme(themePackage).subThemes;
+		for (int i = 0; i < lSubThemes.Length; ++i)
 		{
-			lContexts.Add(pTheme.GetSubTheme(themePackage).themeContextAlt);
+			foreach (Context lContext in new Context[] { lSubThemes[i].themeContext, lSubThemes[i].themeContextAlt })
+			{
+				if (lContext.count > 0 && !lContexts.Contains(lContext))
+				{
+					lContexts.Add(lContext);
+				}
+			}
 		}
 		if (!lContexts.Contains(themePackage.transition.themeContext))
 		{

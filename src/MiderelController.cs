@@ -753,9 +753,15 @@ public class MiderelController : SingletonMonoBehaviour<MiderelController>
         PlayAnimation("LookBack");
     }
 
+    /// <summary>
+    /// The flight's length: the runner speeds up from its current speed towards the boost speed (at
+    /// the flight's acceleration) and keeps that speed for the rest of the duration.
+    /// </summary>
     public void CalculateStartBoostDistances(float pDuration, out float pLength)
     {
-        pLength = pDuration * m_BoostStartBaseVelocity;
+        float lRampTime = Mathf.Min(pDuration, Mathf.Abs(m_BoostStartBaseVelocity - m_CurrentVelocity) / (m_Acceleration * 3.0f));
+        float lRampEndVelocity = Mathf.MoveTowards(m_CurrentVelocity, m_BoostStartBaseVelocity, m_Acceleration * 3.0f * lRampTime);
+        pLength = (m_CurrentVelocity + lRampEndVelocity) * 0.5f * lRampTime + (pDuration - lRampTime) * m_BoostStartBaseVelocity;
     }
 
     /// <summary>

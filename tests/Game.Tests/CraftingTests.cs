@@ -110,10 +110,13 @@ public class CraftingTests : StartTest
         OpenWithMinerals("GlowingMushroom", "SeaShell", "MysticWater", "MysticWater");
         int lCoins;
         User.Instance.GetSetting("Currency_Coins", out lCoins);
+        // The craft button shows only with three ingredients on the table
+        Run("press CraftingSubPage/CraftButton");
+        Assert.Contains("press: no active CraftingSubPage/CraftButton", m_Out.ToString());
         Run("drag Tile_GlowingMushroom Slot0");
         Run("drag Tile_SeaShell Slot1");
         Run("drag Tile_MysticWater Slot2");
-        Run("press CraftingSubPage.CraftButtonCallback", "wait 2");
+        Run("press CraftingSubPage/CraftButton", "wait 2");
         Assert.Contains("CraftingFailedPopup", Screen());
         Assert.Null(Manager.NextPending);
         Assert.Equal(0, Count("SeaShell"));

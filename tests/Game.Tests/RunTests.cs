@@ -136,6 +136,13 @@ public class RunTests : StartTest
         Assert.True(lPickups.Trollcopter && lPickups.Magnet && lPickups.DoubleJump && lPickups.ScoreMultipler && lPickups.CoinMultipler && lPickups.Invincibility);
         Assert.Equal(new List<ePickups> { ePickups.Trollcopter, ePickups.Magnet, ePickups.DoubleJump, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Invincibility }, Bars());
         Assert.Equal(2, Runner.CurrentScoreMultiplier);
+
+        // The magnet pulls in a coin a lane over, out of the runner's own reach
+        GameObject lCoin = (GameObject)UnityEngine.Object.Instantiate(ResourceMan.ResMan.Instance.LoadObjectWithContext<GameObject>(new ResourceMan.Context("Core"), "Prefabs/Models/Pickups/Coin.prefab"),
+            Runner.transform.position + new Vector3(Runner.LaneWidth, 0f, 3f), Quaternion.identity);
+        int lCoins = UISingletonScreen<HUDEndlessPage>.Instance.Coins;
+        Run("wait 0.3");
+        Assert.True(!lCoin.activeSelf && UISingletonScreen<HUDEndlessPage>.Instance.Coins > lCoins);
         Run("wait 2");
         Assert.Equal(Runner.m_SkyCoins_Height, Runner.transform.position.y, 3);
 
@@ -186,7 +193,13 @@ public class RunTests : StartTest
 
         Assert.Equal(1, Setting("Boost_BoostStart"));
         Assert.Equal(0, Setting("CraftedPickup_StartMagnet1"));
-        Run("wait 5");
+        // The flight ends at the pickups placed for it, one a lane (a lane may stay empty): steered
+        // to one, the runner collects it
+        PickupBase lPlaced = null;
+        Until(() => (lPlaced = BoostPickupController.Instance.GetComponentInChildren<PickupBase>()) != null, 150);
+        float lSide = lPlaced.transform.position.x - Runner.transform.position.x;
+        Run(lSide < -1f ? "swipe left" : lSide > 1f ? "swipe right" : "wait 0");
+        Until(() => !lPlaced.gameObject.activeSelf, 150);
         Assert.False(UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud.IsVisible);
         Until(() => !lGauge.gameObject.activeSelf, 150);
         Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
@@ -270,6 +283,13 @@ public class RunTests : StartTest
         Restart();
         Run("press CraftingPage.ShowMenu", "wait 1");
         Assert.Contains("Count: 1", Screen());
+
+        // The forest at dusk, chosen on theme select, has its own mineral
+        Run("key Escape", "wait 1");
+        User.Instance.SetSettingCloud("Currency_Coins", 1000);
+        Run("press ThemeSelectScreen.ShowMenu", "wait 1", "press Forest at Dusk/Available/Button", "press ThemeLoadingScreen.OnOkayPressed", "wait 3", "press ThemeLoadingScreen.OnOkayPressed");
+        StartRun();
+        Until(() => lCrafting.GetCraftableInventoryCount(lCrafting.FindCraftable("GlowingMushroom")) == 1, 300);
     }
 
     [Fact]
