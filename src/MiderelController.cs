@@ -759,8 +759,9 @@ public class MiderelController : SingletonMonoBehaviour<MiderelController>
     /// </summary>
     public void CalculateStartBoostDistances(float pDuration, out float pLength)
     {
-        float lRampTime = Mathf.Min(pDuration, Mathf.Abs(m_BoostStartBaseVelocity - m_CurrentVelocity) / (m_Acceleration * 3.0f));
-        float lRampEndVelocity = Mathf.MoveTowards(m_CurrentVelocity, m_BoostStartBaseVelocity, m_Acceleration * 3.0f * lRampTime);
+        float lAcceleration = m_Acceleration * 3.0f;
+        float lRampTime = Mathf.Min(pDuration, Mathf.Abs(m_BoostStartBaseVelocity - m_CurrentVelocity) / lAcceleration);
+        float lRampEndVelocity = Mathf.MoveTowards(m_CurrentVelocity, m_BoostStartBaseVelocity, lAcceleration * lRampTime);
         pLength = (m_CurrentVelocity + lRampEndVelocity) * 0.5f * lRampTime + (pDuration - lRampTime) * m_BoostStartBaseVelocity;
     }
 

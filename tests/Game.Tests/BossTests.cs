@@ -10,8 +10,6 @@ using Xunit;
 /// </summary>
 public class BossTests : StartTest
 {
-    static MiderelController Runner { get { return MiderelController.Instance; } }
-    static GameController Game { get { return GameController.Instance; } }
     static Scylla Boss { get { return SingletonMonoBehaviour<Scylla>.Instance; } }
 
     float m_NextTap;

@@ -7,13 +7,6 @@ using Xunit;
 /// </summary>
 public class FrontTests : StartTest
 {
-    static int Setting(string pKey)
-    {
-        int lValue;
-        User.Instance.GetSetting(pKey, out lValue);
-        return lValue;
-    }
-
     static string TextSetting(string pKey)
     {
         string lValue;

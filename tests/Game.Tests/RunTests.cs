@@ -10,9 +10,6 @@ using Xunit;
 /// </summary>
 public class RunTests : StartTest
 {
-    static MiderelController Runner { get { return MiderelController.Instance; } }
-    static GameController Game { get { return GameController.Instance; } }
-
     /// <summary>
     /// Presses start and runs frames until the intro is over (the track's pools are built in
     /// slices of real time, so the number of frames varies).
@@ -25,15 +22,6 @@ public class RunTests : StartTest
         UnityEngine.Random.InitState(3);
     }
 
-    void Until(Func<bool> pDone, int pMaxFrames)
-    {
-        for (int i = 0; i < pMaxFrames && !pDone(); i++)
-        {
-            m_Commands.Step(1);
-        }
-        Assert.True(pDone(), "timed out in " + Game.state);
-    }
-
     /// <summary>
     /// A pickup as the track lays one: its tag names it, in the runner's lane just ahead.
     /// </summary>
@@ -43,13 +31,6 @@ public class RunTests : StartTest
         lPickup.tag = pTag;
         lPickup.transform.position = Runner.transform.position + new Vector3(0f, 0.75f, 1f);
         lPickup.AddComponent<PickupBase>();
-    }
-
-    static int Setting(string pKey)
-    {
-        int lValue;
-        User.Instance.GetSetting(pKey, out lValue);
-        return lValue;
     }
 
     static List<ePickups> Bars()

@@ -80,6 +80,28 @@ public abstract class StartTest : IDisposable
         }
     }
 
+    protected static MiderelController Runner { get { return MiderelController.Instance; } }
+    protected static GameController Game { get { return GameController.Instance; } }
+
+    /// <summary>
+    /// Frames until pDone, at most pMaxFrames.
+    /// </summary>
+    protected void Until(Func<bool> pDone, int pMaxFrames)
+    {
+        for (int i = 0; i < pMaxFrames && !pDone(); i++)
+        {
+            m_Commands.Step(1);
+        }
+        Assert.True(pDone(), "timed out in " + Game.state);
+    }
+
+    protected static int Setting(string pKey)
+    {
+        int lValue;
+        User.Instance.GetSetting(pKey, out lValue);
+        return lValue;
+    }
+
     /// <summary>
     /// What the screen command prints now.
     /// </summary>

@@ -19,13 +19,6 @@ public class StoreTests : StartTest
 {
     static User Player { get { return SingletonMonoBehaviour<User>.Instance; } }
 
-    static int Setting(string pKey)
-    {
-        int lValue;
-        Player.GetSetting(pKey, out lValue);
-        return lValue;
-    }
-
     static StoreItem Item(string pName)
     {
         return StoreManager.Instance.GetStoreItem(pName);

@@ -15,7 +15,6 @@ using Xunit;
 public class SystemTests : StartTest
 {
     static User Player { get { return SingletonMonoBehaviour<User>.Instance; } }
-    static GameController Game { get { return SingletonMonoBehaviour<GameController>.Instance; } }
 
     static int Coins()
     {

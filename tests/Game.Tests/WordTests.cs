@@ -10,29 +10,11 @@ using Xunit;
 /// </summary>
 public class WordTests : StartTest
 {
-    static MiderelController Runner { get { return MiderelController.Instance; } }
-    static GameController Game { get { return GameController.Instance; } }
     static LetterPickupManager Letters { get { return LetterPickupManager.Instance; } }
-
-    void Until(Func<bool> pDone, int pMaxFrames)
-    {
-        for (int i = 0; i < pMaxFrames && !pDone(); i++)
-        {
-            m_Commands.Step(1);
-        }
-        Assert.True(pDone(), "timed out in " + Game.state);
-    }
 
     static int Coins()
     {
         return Setting("Currency_Coins");
-    }
-
-    static int Setting(string pKey)
-    {
-        int lValue;
-        User.Instance.GetSetting(pKey, out lValue);
-        return lValue;
     }
 
     void StartRun()
