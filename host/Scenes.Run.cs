@@ -122,8 +122,8 @@ public static partial class Scenes
             lTileLayout.m_Sprite = Part<UISprite>(lTileLayout.transform, "Icon");
             Set(lTile, lLayout, lTileLayout);
         }
-        // A tap on the tile uses its pickup
-        lTile.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(lTile, "OnButtonPressed"));
+        // A tap on the tile's available layout uses its pickup
+        ((Component)Get(lTile, "m_LayoutAvailable")).gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(lTile, "OnButtonPressed"));
         Set(lCrafting, "m_TilePrefab", lTile);
         lHud.m_CraftingHud = lCrafting;
         MiderelCraftablePickup[] lOrder = (MiderelCraftablePickup[])Get(lCrafting, "m_PickupOrder");

@@ -154,7 +154,7 @@ public class RunTests : StartTest
         Until(() => UISingletonScreen<HUDEndlessPage>.Instance.m_CraftingHud.IsVisible, 600);
 
         // The first tile is the start boost: pressed in the intro, it waits for the run
-        Run("press BoostStart (MiderelCraftablePickup)");
+        Run("press BoostStart (MiderelCraftablePickup)/m_LayoutAvailable");
         Assert.Equal(GameController.State.Intro, Game.state);
         Assert.False(PickupManager.Instance.IsPickupEnabled(ePickups.BoostStart));
         Until(() => Game.state == GameController.State.Endless, 300);
@@ -164,11 +164,16 @@ public class RunTests : StartTest
         Assert.True(lGauge.gameObject.activeSelf && lGauge.Find("Start1").gameObject.activeSelf);
         Assert.False(lGauge.Find("Start2").gameObject.activeSelf);
 
-        Run("press BoostScore (MiderelCraftablePickup)");
+        Run("press BoostScore (MiderelCraftablePickup)/m_LayoutAvailable");
         Assert.True(lGauge.Find("Score1").gameObject.activeSelf);
         Assert.Equal(3, Runner.CurrentScoreMultiplier);
         Assert.Equal(0, Setting("Boost_BoostScore"));
-        Run("press StartMagnet1 (MiderelCraftablePickup)");
+        // Past its uses, a tap on the tile changes nothing
+        Run("press BoostScore (MiderelCraftablePickup)");
+        Assert.Equal(0, Setting("Boost_BoostScore"));
+        Assert.False(lGauge.Find("Score2").gameObject.activeSelf);
+        Assert.True(GameObject.Find("BoostScore (MiderelCraftablePickup)").transform.Find("m_LayoutUnavailable").gameObject.activeSelf);
+        Run("press StartMagnet1 (MiderelCraftablePickup)/m_LayoutAvailable");
         Assert.True(PickupManager.Instance.Magnet);
         Assert.Contains(ePickups.Magnet, Bars());
 
@@ -245,7 +250,7 @@ public class RunTests : StartTest
         Assert.True(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
 
         // The highlighted copy of the magnet tile over the fade
-        Run("press CraftedPickupTutorialFade/StartMagnet1 (MiderelCraftablePickup)(Clone)", "wait 0.1");
+        Run("press CraftedPickupTutorialFade/StartMagnet1 (MiderelCraftablePickup)(Clone)/m_LayoutAvailable", "wait 0.1");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CraftedPickupHudTutorial.Instance.ShowTutorialNextRun);
         Assert.False(UI.Instance.GetPanel("CraftedPickupTutorialFade").gameObject.activeSelf);
