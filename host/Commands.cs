@@ -142,14 +142,14 @@ public class Commands
             m_Out.WriteLine("press: no active " + pPath);
             return;
         }
-        bool lCollider = lWidget.GetComponent<Collider>() != null || lWidget.GetComponent<Collider2D>() != null;
-        foreach (string lMessage in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton", "OnClick" })
+        if (lWidget.GetComponent<Collider>() != null || lWidget.GetComponent<Collider2D>() != null)
         {
-            if (lCollider || lMessage == "OnClick")
+            foreach (string lMessage in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" })
             {
                 lWidget.gameObject.SendMessage(lMessage, null, SendMessageOptions.DontRequireReceiver);
             }
         }
+        lWidget.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         Step(1);
     }
 

@@ -18,7 +18,7 @@ public class BossTests : StartTest
     /// <summary>
     /// A player past the tutorial starts a run (the track past the start is drawn at random).
     /// </summary>
-    void StartRun()
+    new void StartRun()
     {
         Game.tutorialComplete = true;
         Run("press MainMenuScreen.Callback_StartGame");

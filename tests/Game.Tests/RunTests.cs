@@ -11,18 +11,6 @@ using Xunit;
 public class RunTests : StartTest
 {
     /// <summary>
-    /// Presses start and runs frames until the intro is over (the track's pools are built in
-    /// slices of real time, so the number of frames varies).
-    /// </summary>
-    void StartRun()
-    {
-        Run("press MainMenuScreen.Callback_StartGame");
-        Until(() => Game.state == GameController.State.Endless, 600);
-        // The track past the tutorial is drawn at random
-        UnityEngine.Random.InitState(3);
-    }
-
-    /// <summary>
     /// A pickup as the track lays one: its tag names it, in the runner's lane just ahead.
     /// </summary>
     static void LayPickup(string pTag)

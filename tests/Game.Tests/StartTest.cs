@@ -95,6 +95,18 @@ public abstract class StartTest : IDisposable
         Assert.True(pDone(), "timed out in " + Game.state);
     }
 
+    /// <summary>
+    /// Presses start and runs frames until the intro is over (the track's pools are built in
+    /// slices of real time, so the number of frames varies).
+    /// </summary>
+    protected void StartRun()
+    {
+        Run("press MainMenuScreen.Callback_StartGame");
+        Until(() => Game.state == GameController.State.Endless, 600);
+        // The track past the tutorial and the special pickups' lanes are drawn at random
+        UnityEngine.Random.InitState(3);
+    }
+
     protected static int Setting(string pKey)
     {
         int lValue;

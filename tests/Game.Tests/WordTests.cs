@@ -17,14 +17,6 @@ public class WordTests : StartTest
         return Setting("Currency_Coins");
     }
 
-    void StartRun()
-    {
-        Run("press MainMenuScreen.Callback_StartGame");
-        Until(() => Game.state == GameController.State.Endless, 600);
-        // The track past the tutorial and the special pickups' lanes are drawn at random
-        UnityEngine.Random.InitState(3);
-    }
-
     /// <summary>
     /// Runs on, kept invincible and on the ground, swiping into the lane of each letter or token
     /// placed ahead.
