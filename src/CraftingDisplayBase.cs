@@ -137,8 +137,8 @@ public class CraftingDisplayBase : MonoBehaviour
             // Find the first open slot
             if (!lCountedIngredient)
             {
-                // No stack found, so the first empty slot is used; if every slot is full lIndex
-                // stays -1 and the indexing below throws.
+                // No stack found, so the first empty slot is used; if every slot is full nothing
+                // is added.
                 for (int i = 0; i < m_Ingredients.Length; i++)
                 {
                     if (m_Ingredients[i].Craftable == null)
@@ -146,6 +146,10 @@ public class CraftingDisplayBase : MonoBehaviour
                         lIndex = i;
                         break;
                     }
+                }
+                if (lIndex == -1)
+                {
+                    return;
                 }
             }
         }
@@ -245,8 +249,8 @@ public class CraftingDisplayBase : MonoBehaviour
                 }
             }
 
-            // Returns true whenever at least one craft was planned, even if every attempt failed.
-            if (lAmountToAttempt > 0)
+            // Returns true only when at least one craft attempt succeeded.
+            if (lCountSuccess > 0)
             {
                 // B. Consumption
                 if (lClearDisplay)
