@@ -30,7 +30,7 @@ public class CraftingPage : UISingletonScreen<CraftingPage>, ISubMenuInterstitia
     }
 
     /// <summary>
-    /// Base for each tab's content. Update is called by CraftingPage only for the current page, and
+    /// Base for each tab's content. Update runs once per frame for the current page only, and
     /// CraftingClosed is called on every page when the whole screen hides.
     /// </summary>
     public abstract class CraftingSubPageBase : MonoBehaviour
@@ -246,7 +246,7 @@ public class CraftingPage : UISingletonScreen<CraftingPage>, ISubMenuInterstitia
 
     private void Update()
     {
-        if(m_CurrentPage != null)
+        if(m_CurrentPage != null && !m_CurrentPage.PageObject.isActiveAndEnabled)
         {
             m_CurrentPage.PageObject.Update();
         }

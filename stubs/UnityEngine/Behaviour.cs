@@ -18,5 +18,10 @@ namespace UnityEngine
                     EngineLoop.Sync((MonoBehaviour)this);
             }
         }
+
+        public bool isActiveAndEnabled
+        {
+            get { return m_Enabled && gameObject.activeInHierarchy; }
+        }
     }
 }
