@@ -61,7 +61,9 @@ public class CraftingSubPage : CraftingPage.CraftingSubPageBase
         StoreManager.Instance.OnStoreFrontsUpdated += _RefreshSkipItem;
         _RefreshSkipItem();
 
+        MiderelCraftingManager.Instance.OnCraftingStart -= _OnCraftingStart;
         MiderelCraftingManager.Instance.OnCraftingStart += _OnCraftingStart;
+        UISingletonScreen<CraftingPage>.Instance.CraftingDisplay.OnCraftingWindowUpdated -= _CraftingDisplayUpdated;
         UISingletonScreen<CraftingPage>.Instance.CraftingDisplay.OnCraftingWindowUpdated += _CraftingDisplayUpdated;
             
         _SetDisplay();
@@ -147,7 +149,8 @@ public class CraftingSubPage : CraftingPage.CraftingSubPageBase
             m_CollectButton.SetActive(false);
             m_TimerGroup.SetActive(true);
             m_SkipGroup.SetActive(SingletonMonoBehaviour<CraftingTutorial>.Instance.TutorialComplete);
-            // m_TickCoroutine is overwritten without stopping any earlier tick.
+            // Any earlier tick is stopped before m_TickCoroutine is replaced.
+            _StopTick();
             m_TickCoroutine = StartCoroutine(_Tick());
             CraftingCompletePopup.NeedToSee = true;
         }
@@ -173,6 +176,7 @@ public class CraftingSubPage : CraftingPage.CraftingSubPageBase
         MiderelCraftingManager.Instance.OnCraftingStart -= _OnCraftingStart;
         SingletonMonoBehaviour<CutsceneManager>.Instance.StopCutscene();
         UISingletonScreen<CraftingPage>.Instance.CraftingDisplay.gameObject.SetActive(false);
+        UISingletonScreen<CraftingPage>.Instance.CraftingDisplay.OnCraftingWindowUpdated -= _CraftingDisplayUpdated;
         _StopTick();
     }
 
