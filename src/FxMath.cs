@@ -208,7 +208,7 @@ public class FxMath
         if ( i == 0 || i == PI_Half || i == PI || i == PI_OneDotHalf || i == PI_2 ) {
             j = 0;
         } else {
-            j = ( FxMath.Mul( FxMath.Mul( i, 100 ), 23468 ) - FxMath.Mul( n, 10 ) );
+            j = ( FxMath.Mul( FxMath.Mul( i, 100 ), 23468 ) - n * 10 );
         }
 
         if ( n <= 90 ) {
