@@ -1577,7 +1577,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, Validation
             }
         }
 
-        StoreManager.Instance.Init(response.StoreFronts);
+        StoreManager.Instance.Init(response != null ? response.StoreFronts : null);
     }
 
     /// <summary>
