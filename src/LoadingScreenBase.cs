@@ -61,6 +61,7 @@ public class LoadingScreenBase<T> : UISingletonScreen<T> where T : UIScreen
     public void ResetLoadingProgress()
     {
         m_LastLoadProgress = 0f;
+        m_CurrentLoadProgress = 0f;
 
         progressBar.SetValue(0f, 0f);
         // Snaps the bar to empty at once instead of animating down from its old value.
