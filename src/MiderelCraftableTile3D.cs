@@ -10,10 +10,11 @@ public class MiderelCraftableTile3D : CraftableTileBase
     public override void Init(Craftable lCraftable, int lCount, bool lHidden = false)
     {
         // The model is rebuilt only when the craftable changes, so repeated calls with the same
-        // one keep the existing model and skip base initialisation.
-        if (Craftable == null || Craftable.Type != lCraftable)
+        // one keep the existing model while base initialisation still refreshes the count and visibility.
+        bool lCraftableChanged = Craftable == null || Craftable.Type != lCraftable;
+        base.Init(lCraftable, lCount, lHidden);
+        if (lCraftableChanged)
         {
-            base.Init(lCraftable, lCount, lHidden);
             var lMiderelCraftable = lCraftable as MiderelCraftable;
 
             var lModelInstance = Object.Instantiate(MiderelCraftingManager.Instance.LoadIngredientModel(lCraftable));

@@ -188,7 +188,7 @@ public class CraftingTests : StartTest
         Assert.DoesNotContain("RewardCount", Screen());
         Run("drag Tile_SeaShell Slot2");
         string lScreen = Screen();
-        Assert.Contains("Slot0Count: 1", lScreen);
+        Assert.Contains("Slot0Count: 2", lScreen);
         Assert.Contains("RewardCount: 1", lScreen);
         Run("press CraftingSubPage.CraftButtonCallback", "wait 2", "press NewRecipeCraftedPopup.Confirm", "wait 1");
         Assert.Single(Manager.PendingCraftables);
