@@ -435,14 +435,16 @@ public class MiderelCraftingTable : CraftingDisplayBase
             {
                 // Spaces are stripped so the event name stays one token. For example, "Red Gem" is
                 // logged as Crafting_Failed_Ingredient_RedGem.
-                MiderelCraftingManager.Instance.LogCraftingEvent("Crafting_Failed_Ingredient_" + ingredients[i].Type.Identifier.Replace(" ", string.Empty), false);
+                if (ingredients[i].Type != null)
+                    MiderelCraftingManager.Instance.LogCraftingEvent("Crafting_Failed_Ingredient_" + ingredients[i].Type.Identifier.Replace(" ", string.Empty), false);
             }
             
             for(int i = 0; i < ingredients.Length; i++)
             {
                 // A failed attempt uses up one of every slotted ingredient before the display is
                 // cleared.
-                MiderelCraftingManager.Instance.RemoveCraftableInventory(ingredients[i].Type, 1);
+                if (ingredients[i].Type != null)
+                    MiderelCraftingManager.Instance.RemoveCraftableInventory(ingredients[i].Type, 1);
             }
 
             ClearDisplay();
@@ -456,7 +458,7 @@ public class MiderelCraftingTable : CraftingDisplayBase
                 int lPerParticle = MiderelCraftingManager.Instance.GoldOnCraftingFail / ParticleCount;
                 // Coins are paid in each particle's callback, so the total is lPerParticle times
                 // the number of callbacks the streamer fires.
-                SingletonMonoBehaviour<SpriteStreamer>.Instance.Create("Stars", Vector3.zero, SingletonMonoBehaviour<UI>.Instance.UIRootSize * 0.5F, 10, delegate()
+                SingletonMonoBehaviour<SpriteStreamer>.Instance.Create("Stars", Vector3.zero, SingletonMonoBehaviour<UI>.Instance.UIRootSize * 0.5F, ParticleCount, delegate()
                 {
                     SingletonMonoBehaviour<User>.Instance.IncrementSettingCloud("Currency_Coins", lPerParticle);
                     m_CurrencyAudio.PlayClip(null);

@@ -122,11 +122,11 @@ public class CraftingTests : StartTest
         Assert.Equal(0, Count("SeaShell"));
         Assert.Equal(1, Count("MysticWater"));
 
-        // Ten stars, each paying a sixteenth of the failure's coins
+        // Sixteen stars, each paying a sixteenth of the failure's coins
         Run("press CraftingFailedPopup.HideMenu", "wait 3");
         int lPaid;
         User.Instance.GetSetting("Currency_Coins", out lPaid);
-        Assert.Equal(lCoins + 10 * (Manager.GoldOnCraftingFail / 16), lPaid);
+        Assert.Equal(lCoins + 16 * (Manager.GoldOnCraftingFail / 16), lPaid);
     }
 
     [Fact]
