@@ -18,16 +18,8 @@ public class MiderelNotificationData {
 			throw new System.Exception ("Expected date time kind to be specified, local or UTC");
 		} 
 
-		// A time that is not a whole minute away is rounded up, e.g. 1d 2h 3m 20s becomes 1d 2h
-		// 4m, so TotalDays truncates to the intended day.
-		TimeSpan testTime = lTime.ToLocalTime () - DateTime.Now;
-		if (testTime.Seconds > 0) {
-			//Need to add some time to make sure it gets set to full day
-			//This is a hack
-			testTime = testTime.Add (new TimeSpan (0, 0, 60-testTime.Seconds));
-		}
-
-		dayOffset = (int)testTime.TotalDays;
+		// The day offset counts calendar days from today's local date.
+		dayOffset = (lTime.ToLocalTime ().Date - DateTime.Today).Days;
 		localHour = lTime.ToLocalTime ().Hour;
 		localMinute = lTime.ToLocalTime ().Minute;
 
