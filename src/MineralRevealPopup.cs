@@ -119,7 +119,7 @@ public class MineralRevealPopup : UISingletonScreen<MineralRevealPopup>
             OnTapPressed();
         }
 
-        if(m_OkayButton.gameObject.activeSelf)
+        else if(m_OkayButton.gameObject.activeSelf)
         {
             HideMenu();
         }

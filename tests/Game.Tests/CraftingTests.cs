@@ -255,6 +255,19 @@ public class CraftingTests : StartTest
         Run("press NewRecipeCraftedPopup.Confirm", "wait 1");
         Assert.Equal("StartMagnet1", Manager.NextPending.RecipeName);
         Assert.Equal(0, Count("IronChunk"));
+
+        // Bought with gems, the pack shows a mineral a tap; back shows the last one before it closes
+        User.Instance.IncrementSettingCloud("Currency_Gems", 100);
+        Run("press Tile_SeaShell", "wait 1", "press NeedMoreMineralsPopup.Purchase", "wait 2");
+        CraftableInstance[] lPack = Manager.LastPurchasedIAPRewards;
+        for (int i = 1; i < lPack.Length; i++)
+        {
+            Run("key Escape");
+        }
+        Assert.Same(MineralRevealPopup.Instance, UIScreen.TopScreen);
+        Assert.Contains("m_MineralTitle: " + Manager.GetCraftableNameLocalised(lPack[lPack.Length - 1].Type), Screen());
+        Run("key Escape");
+        Assert.Same(CraftingPage.Instance, UIScreen.TopScreen);
     }
 
     static CraftableInstance[] Ingredients(params object[] pPairs)
