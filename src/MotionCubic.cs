@@ -7,8 +7,8 @@ public class MotionCubic : Motion
 	/// </summary>
 	public MotionCubic(float initialNormalizedVelocity)
 	{
-		a = -2f + 2f*initialNormalizedVelocity;
-		b =  3f - 3f*initialNormalizedVelocity;
+		a = -2f + initialNormalizedVelocity;
+		b =  3f - 2f*initialNormalizedVelocity;
 		c = initialNormalizedVelocity;
 	}
 
