@@ -126,7 +126,15 @@ namespace MysteryBox
 				}
 			}
 
-			// Seems unlikely we would hit this point
+			// A roll equal to the total matches nothing above, so the last prize with weight is used.
+			for(int i=prizes.Count-1; i>=0; i--)
+			{
+				if(prizes[i].probabilityWeight > 0.0f)
+				{
+					return prizes[i];
+				}
+			}
+
 			return null;
 		}
 	}
