@@ -1066,9 +1066,8 @@ public class PickupManager : SingletonMonoBehaviour<PickupManager>
     
     public bool IsCoinPickup(string tag)
     {
-        // Any tag starting with the coin prefix counts, which covers the small, medium and large
-        // coin tags.
-        return tag.StartsWith("Pickup_Coin");
+        // Only the small, medium and large coin tags count.
+        return tag == kPickup_CoinSmall || tag == kPickup_CoinMedium || tag == kPickup_CoinLarge;
     }
 
     public void PreparePickups()
