@@ -325,10 +325,10 @@ public abstract class ShopBase : UIScreen
                 // At max level no next item exists, so the search steps down until it finds a
                 // defined level, and gives up after level 0. For example, a user at level 5 whose
                 // top item is level 5 is shown that item.
-                while (lItem == null && lCurrentLevel > 0)
+                while (lItem == null && lCurrentLevel >= 0)
                 {
-                    --lCurrentLevel;
                     lItem = StoreManager.Instance.FindItemUpgrade(lFront, lPickup.ToString(), lCurrentLevel);
+                    --lCurrentLevel;
                 }
 
                 if (lItem != null && lItem.ItemEnabled)
