@@ -138,9 +138,9 @@ public class SpeedTimeCurve : MonoBehaviour
 		}//while loop max samples support
 		
 		
-		// When the distance is not reached before the ramp ends, the ramp duration is returned,
-		// not the elapsed delta.
-		return speedRampDuration;
+		// When the distance is not reached before the ramp ends, the remaining distance is
+		// covered at the last sampled speed and added to the elapsed delta.
+		return timeDelta + ( pDistance - area ) / spd;
 	}
 
 
