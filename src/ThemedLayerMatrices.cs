@@ -89,7 +89,7 @@ public class ThemedLayerMatrices : MonoBehaviour
 				return true;
 			}
 		}
-		return true;
+		return false;
 	}
 
 	public void RunValidation()
