@@ -35,11 +35,14 @@ public class TokenUnlock : UISingletonItemScreen<TokenUnlock> {
       m_ItemName = m_Unlocks[0];
       m_Unlocks.RemoveAt(0);
       ShowMenu();
-    } else if (m_Callback != null) {
+    } else {
       // Cleared before the callback, so the callback can start a new unlock sequence.
       m_ItemName = string.Empty;
-      m_Callback();
+      Callback lCallback = m_Callback;
       m_Callback = null;
+      if (lCallback != null) {
+        lCallback();
+      }
     }
   }
 
