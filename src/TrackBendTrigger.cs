@@ -11,7 +11,7 @@ public class TrackBendTrigger : TrackTriggerBase
 	public void OnTriggerEnter(Collider other)
 	{
 		SingletonMonoBehaviour<CameraController>.Instance.trackCurveAnimator.EnqueueBend(
-			TrackCurveAnimator.BendPlane.yz,
+			plane,
 			bend );
 	}
 }
