@@ -190,6 +190,7 @@ public class TrolleyBase : MonoBehaviour
                 string lErrorString = lAssetBundleManager.GetDownloadError(obj.bundleName);
                 Debug.LogError("OnTrollyLoadComplete = " + lErrorString);
                 lAssetBundleManager.UnloadAssetBundle(m_CurrentTrolleyName);
+                m_CurrentTrolleyName = string.Empty;
             }
             else
             {
