@@ -70,7 +70,7 @@ public class VariableSegmentedProgress : MonoBehaviour
 		{
 			//Grab my kids
 			segment = m_SegmentGroup.FindChild("Segment_" + i);
-			if( segment.gameObject.activeInHierarchy == false )
+			if( segment.FindChild("Segment Inner").gameObject.activeSelf == false )
 			{
 				return segment.position;
 			}
