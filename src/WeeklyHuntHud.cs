@@ -22,10 +22,14 @@ public class WeeklyHuntHud : MonoBehaviour
 	// Use this for initialization
 	public void Start () 
     {
-        // Subscribed once in Start and never removed, so the manager keeps referring to this
-        // object.
+        // Subscribed once in Start and removed in OnDestroy.
         WeeklyHunt.WeeklyHuntMgr.Instance.OnTokenPickup += OnPickup;
 	}
+
+    public void OnDestroy()
+    {
+        WeeklyHunt.WeeklyHuntMgr.Instance.OnTokenPickup -= OnPickup;
+    }
 
     public void OnEnable()
     {
@@ -62,7 +66,8 @@ public class WeeklyHuntHud : MonoBehaviour
         if (m_Root.activeSelf)
         {
             WeeklyHunt.HuntWeek lHuntWeek = WeeklyHunt.WeeklyHuntMgr.Instance.FindActiveHuntWeek();
-            m_CounterLabel.text = string.Format("{0}/{1}", lHuntWeek.Progress, lHuntWeek.Reward.TargetTokens);
+            if (lHuntWeek != null)
+                m_CounterLabel.text = string.Format("{0}/{1}", lHuntWeek.Progress, lHuntWeek.Reward.TargetTokens);
         }
     }
 }
