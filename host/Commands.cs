@@ -1,4 +1,4 @@
-// The start's commands (DESIGN.md "The start"): each runs frames of game time on the engine stand-in.
+// The start's commands: each runs frames of game time on the engine stand-in.
 using System;
 using System.IO;
 using System.Linq;

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1: scene 0 preallocates and loads scene 1, which loads the game into the main menu.
+/// Scene 0 preallocates and loads scene 1, which loads the game into the main menu.
 /// </summary>
 public class BootTests : StartTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J6 a theme change in a run and J7 the boss battle, played from the start as a player would;
+/// A theme change in a run and the boss battle, played from the start as a player would;
 /// then the rules they rest on: the endless state stack, the tunnel triggers, and the boss's lives
 /// and a hit in the battle.
 /// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J19 and J20: the crafting page, its tutorial, timed crafts, the recipe book and crafted tokens.
+/// The crafting page, its tutorial, timed crafts, the recipe book and crafted tokens.
 /// </summary>
 public class CraftingTests : StartTest
 {

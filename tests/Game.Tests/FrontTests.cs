@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J17: the outfit, trolley and boost screen. J18: theme select from the menu.
+/// The outfit, trolley and boost screen, and theme select from the menu.
 /// </summary>
 public class FrontTests : StartTest
 {

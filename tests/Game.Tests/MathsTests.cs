@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J26: FxMathTest's self-test, and the helpers' values that their callers rely on.
+/// FxMathTest's self-test, and the helpers' values that their callers rely on.
 /// </summary>
 public class MathsTests : StartTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J3 pause and back button, J4 a run, J5 pickups and power-ups, J8 death, save me and the end of
+/// Pause and back button, a run, pickups and power-ups, death, save me and the end of
 /// a run; then the rules they rest on: the game's state changes, pausing outside a run, and stats
 /// saved only after a load.
 /// </summary>

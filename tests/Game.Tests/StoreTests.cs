@@ -12,7 +12,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// J11 daily reward, J13 shop, J14 real-money purchase, J15 sales, J16 mystery boxes, and the
+/// Daily reward, shop, real-money purchase, sales, mystery boxes, and the
 /// store rules they rest on.
 /// </summary>
 public class StoreTests : StartTest
@@ -64,7 +64,6 @@ public class StoreTests : StartTest
         Player.SetSetting("DiscountMgr.Data", pGroup < 0 ? "" : "{\"SelectedABTests\":[{\"PromotionName\":\"LaunchPromotion\",\"TestIndex\":" + pGroup + "}]}");
     }
 
-    // J13
     [Fact]
     public void ShopOpensOnEachTabWithTheStoreItemsAndPrices()
     {
@@ -84,7 +83,6 @@ public class StoreTests : StartTest
         Assert.Contains("StarterPack", TileNames());
     }
 
-    // J13
     [Fact]
     public void BuyingWithCoinsTakesThePriceAndGrantsTheReward()
     {
@@ -97,7 +95,6 @@ public class StoreTests : StartTest
         Assert.Contains("m_ShortDescription: You have " + (lBoosts + 1), Screen());
     }
 
-    // J13
     [Fact]
     public void TooLittleCurrencyOpensTheTopUpWithThePackThatCoversIt()
     {
@@ -112,7 +109,6 @@ public class StoreTests : StartTest
         Assert.Contains("coinspack2", TileNames());
     }
 
-    // J14
     [Fact]
     public void RealMoneyPurchaseIsDeclinedAndTheGameShowsItsFailureMessage()
     {
@@ -134,7 +130,6 @@ public class StoreTests : StartTest
         Assert.Equal(lGems, Setting("Currency_Gems"));
     }
 
-    // J15
     [Fact]
     public void DiscountPopupShowsOncePerPromotion()
     {
@@ -159,7 +154,7 @@ public class StoreTests : StartTest
         Assert.Null(Object.FindObjectOfType<DiscountPopup>());
     }
 
-    // J15: the group drawn is kept; group A swaps in the hard-discounted twins, group B lowers a price.
+    // The group drawn is kept; group A swaps in the hard-discounted twins, group B lowers a price.
     [Fact]
     public void PromotionAppliesItsSavedGroupsHardOrSoftDiscount()
     {
@@ -186,7 +181,6 @@ public class StoreTests : StartTest
         Assert.Equal(500, ((CoinPackage)Item("BoostScore").Costs[0]).decryptedCoins);
     }
 
-    // J15
     [Fact]
     public void PromotionEndsAtItsEndTimeAndItsDiscountIsRemoved()
     {
@@ -211,7 +205,6 @@ public class StoreTests : StartTest
         Assert.Equal(1000, ((CoinPackage)Item("BoostScore").Costs[0]).decryptedCoins);
     }
 
-    // J11
     [Fact]
     public void DailyRewardShowsTheStreakAndCollectingGrantsTheDaysReward()
     {
@@ -232,7 +225,7 @@ public class StoreTests : StartTest
         return (DailyRewardPopup)Resources.FindObjectsOfTypeAll(typeof(DailyRewardPopup)).First();
     }
 
-    // J11: yesterday's collection continues the streak (up to the fifth day), a gap restarts it.
+    // Yesterday's collection continues the streak (up to the fifth day), a gap restarts it.
     [Fact]
     public void DailyStreakContinuesFromYesterdayAndRestartsAfterAGap()
     {
@@ -251,7 +244,7 @@ public class StoreTests : StartTest
         Assert.Equal(0, Field<int>(lPopup, "m_Day"));
     }
 
-    // J16: the fifth day's reward is a box: drawn, shown closed, opened, and paid when collected.
+    // The fifth day's reward is a box: drawn, shown closed, opened, and paid when collected.
     [Fact]
     public void EarnedMysteryBoxIsDrawnShownAndPaid()
     {
@@ -269,7 +262,7 @@ public class StoreTests : StartTest
         Assert.False(lPage.IsScreenActive);
     }
 
-    // J16, and the price check: a box bought with exactly its price in gems.
+    // The price check: a box bought with exactly its price in gems.
     [Fact]
     public void BoughtMysteryBoxTakesItsPriceAndShowsItsPrize()
     {

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J2, J12, J21-J25: the player's profile, toasts, cloud save, notifications, Facebook, settings,
+/// The player's profile, toasts, cloud save, notifications, Facebook, settings,
 /// language and static data, driven from the start.
 /// </summary>
 public class SystemTests : StartTest

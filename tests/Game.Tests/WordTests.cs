@@ -5,7 +5,7 @@ using WeeklyHunt;
 using Xunit;
 
 /// <summary>
-/// J9 the daily word and J10 the weekly hunt, then the rules they rest on: the offline word list,
+/// The daily word and the weekly hunt, then the rules they rest on: the offline word list,
 /// letters past the word's end, a week's tokens past its target and a reward collected once.
 /// </summary>
 public class WordTests : StartTest
