@@ -279,11 +279,11 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 		}
 		TrackNode trackNode;
 		float t;
-		bool flag = SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.FindDistanceInTrack(this.endDistanceUnscaled, eDistanceType.RawDistance, out trackNode, out t);
+		bool endInTrack = SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.FindDistanceInTrack(this.endDistanceUnscaled, eDistanceType.RawDistance, out trackNode, out t);
 		switch (this.pickupState)
 		{
 		case BoostPickupController.PickupState.PendingPlacement:
-			if (!flag)
+			if (!endInTrack)
 			{
 				break;
 			}
@@ -300,15 +300,15 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 			for (int i = 0; i < 3; i++)
 			{
 				// Point at fraction t between the piece's first input and output connections.
-				Vector3 b = Vector3.Lerp(dynamicTrack.inputConnections[0].transform.position, dynamicTrack.outputConnections[0].transform.position, t);
+				Vector3 lanePoint = Vector3.Lerp(dynamicTrack.inputConnections[0].transform.position, dynamicTrack.outputConnections[0].transform.position, t);
 				// Lanes are centred: i = 0, 1, 2 gives offsets of -1, 0 and +1 lane widths, at
 				// sky-coin height.
-				Vector3 vector = new Vector3((float)(i - 1) * SingletonMonoBehaviour<MiderelController>.Instance.LaneWidth, SingletonMonoBehaviour<MiderelController>.Instance.m_SkyCoins_Height, 0f);
+				Vector3 laneOffset = new Vector3((i - 1) * SingletonMonoBehaviour<MiderelController>.Instance.LaneWidth, SingletonMonoBehaviour<MiderelController>.Instance.m_SkyCoins_Height, 0f);
 				AssetToken assetToken;
 				// A lane whose asset cannot be taken stays empty.
 				if (SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.builder.layerAssetPools.TryTakeAsset(nextPickupPaths[i], trackNode.themeContext, out assetToken))
 				{
-					assetToken.assetTransform.position = b + vector;
+					assetToken.assetTransform.position = lanePoint + laneOffset;
 					assetToken.assetTransform.rotation = dynamicTrack.inputConnections[0].transform.rotation;
 					assetToken.assetTransform.localScale.Set(1f, 1f, 1f);
 					assetToken.assetTransform.parent = this.m_Transform;
@@ -319,7 +319,7 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 			this.SetPickupState(BoostPickupController.PickupState.InTrack);
 			break;
 		case BoostPickupController.PickupState.InTrack:
-			if (!flag)
+			if (!endInTrack)
 			{
 				this.SetPickupState(BoostPickupController.PickupState.Done);
 			}
@@ -332,8 +332,7 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 	/// </summary>
 	private void SetPickupState(BoostPickupController.PickupState pNewState)
 	{
-		BoostPickupController.PickupState pickupState = this.pickupState;
-		if (pickupState == BoostPickupController.PickupState.InTrack)
+		if (this.pickupState == BoostPickupController.PickupState.InTrack)
 		{
 			this.ReturnActivePickups();
 		}
@@ -363,25 +362,25 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 		{
 			return;
 		}
-		bool flag = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.Trollcopter);
-		bool flag2 = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.BoostStart);
-		if (flag || flag2)
+		bool trollcopterActive = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.Trollcopter);
+		bool boostStartActive = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.BoostStart);
+		if (trollcopterActive || boostStartActive)
 		{
 			this.TryCalculateBoostEnd();
-			// The 80 is the value of kBoostDestroyLaneItemDistance. It is added to the start
-			// offset and subtracted from the length, so the far end stays at boost end plus outro.
+			// kBoostDestroyLaneItemDistance is added to the start offset and subtracted from the
+			// length, so the far end stays at boost end plus outro.
 			// Example: start 1000, player at 1000, length 400, extension 50, outro 30 gives offset
 			// 80 and length 400.
-			SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.DestroyLaneItems(this.boostLength + this.boostLengthExtension + this.boostOutroLength - 80f, 0f, this.startDistanceUnscaled - SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled + 80f, TrackNodeLayerMgr.DestroyType.UnderBoost, TrackLayer.RangeType.Partial);
-			float num = this.endDistanceUnscaled - SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled;
+			SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.DestroyLaneItems(this.boostLength + this.boostLengthExtension + this.boostOutroLength - kBoostDestroyLaneItemDistance, 0f, this.startDistanceUnscaled - SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled + kBoostDestroyLaneItemDistance, TrackNodeLayerMgr.DestroyType.UnderBoost, TrackLayer.RangeType.Partial);
+			float distanceToEnd = this.endDistanceUnscaled - SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled;
 			// The landing site is cleared only once the end is known and lies less than 120 raw
 			// units ahead. The range sits around end plus outro, where the fall lands.
-			if (this.isBoostEndDecided && num < 120f)
+			if (this.isBoostEndDecided && distanceToEnd < 120f)
 			{
-				SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.DestroyLaneItems(this.landingSiteDestroyRangeAhead, this.landingSiteDestroyRangeBehind, num + this.boostOutroLength, TrackNodeLayerMgr.DestroyType.BoostLandingPoint, TrackLayer.RangeType.Partial);
+				SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.DestroyLaneItems(this.landingSiteDestroyRangeAhead, this.landingSiteDestroyRangeBehind, distanceToEnd + this.boostOutroLength, TrackNodeLayerMgr.DestroyType.BoostLandingPoint, TrackLayer.RangeType.Partial);
 			}
 		}
-		if (flag)
+		if (trollcopterActive)
 		{
 			// While the Trollcopter runs, sky coins stay on and any placed start-boost pickups are
 			// removed.
@@ -471,32 +470,32 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 		{
 			return true;
 		}
-		bool flag = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.Trollcopter);
-		float num = (!flag) ? SingletonMonoBehaviour<MiderelController>.Instance.m_BoostStartBaseVelocity : SingletonMonoBehaviour<MiderelController>.Instance.m_RocketBoostSpeed;
+		bool trollcopterActive = SingletonMonoBehaviour<PickupManager>.Instance.IsPickupEnabled(ePickups.Trollcopter);
+		float boostSpeed = (!trollcopterActive) ? SingletonMonoBehaviour<MiderelController>.Instance.m_BoostStartBaseVelocity : SingletonMonoBehaviour<MiderelController>.Instance.m_RocketBoostSpeed;
 		TrackNode currentNode = SingletonMonoBehaviour<GameController>.Instance.endlessTrackController.currentNode;
 		float approximateTravelInTrack = currentNode.GetApproximateTravelInTrack(SingletonMonoBehaviour<MiderelController>.Instance.m_MiderelTransform.position);
 		// Raw distance at the start of the current piece.
-		float num2 = SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled - currentNode.GetApproximateLengthFromTravelInTrack(approximateTravelInTrack);
+		float nodeStartDistance = SingletonMonoBehaviour<MiderelController>.Instance.DistanceUnscaled - currentNode.GetApproximateLengthFromTravelInTrack(approximateTravelInTrack);
 		// Distance covered while falling: 1.5 s at speed 20 gives 30.
-		this.boostOutroLength = this.approximateBoostFallTime * num;
-		bool flag2 = false;
+		this.boostOutroLength = this.approximateBoostFallTime * boostSpeed;
+		bool endFound = false;
 		TrackNode trackNode = currentNode;
-		float num3 = num2;
-		float num4 = this.startDistanceUnscaled + this.boostLength + this.boostOutroLength;
+		float trackEndDistance = nodeStartDistance;
+		float boostEndDistance = this.startDistanceUnscaled + this.boostLength + this.boostOutroLength;
 		while (trackNode != null)
 		{
-			num3 += trackNode.GetApproxLength();
-			if (num3 < num4)
+			trackEndDistance += trackNode.GetApproxLength();
+			if (trackEndDistance < boostEndDistance)
 			{
 				trackNode = trackNode.GetAnyChildNode();
 			}
 			else
 			{
-				flag2 = true;
+				endFound = true;
 				break;
 			}
 		}
-		if (!flag2)
+		if (!endFound)
 		{
 			EndlessTrackController endlessTrackController = SingletonMonoBehaviour<GameController>.Instance.endlessTrackController;
 			for (int i = 0; i < endlessTrackController.trackQueueCount; i++)
@@ -506,23 +505,23 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 				{
 					break;
 				}
-				num3 += endlessTrackController.GetTrackQueueItem(i).approxLength;
-				if (num3 >= num4)
+				trackEndDistance += endlessTrackController.GetTrackQueueItem(i).approxLength;
+				if (trackEndDistance >= boostEndDistance)
 				{
-					flag2 = true;
+					endFound = true;
 					break;
 				}
 			}
 		}
-		if (flag2)
+		if (endFound)
 		{
 			// Pieces summing to 1250 against a target of 1200 give an extension of 50. At speed 20
 			// that adds 2.5 s.
-			this.boostLengthExtension = num3 - num4;
-			float num5 = this.boostLengthExtension / num;
-			MoonBug.Log(string.Format("[StartBoost] Extended to end of TrackNode: {0} by {1} unscaledMeters and {2} seconds of boost pickup", (!(trackNode != null)) ? "(Queued)" : trackNode.name, this.boostLengthExtension, num5), false);
+			this.boostLengthExtension = trackEndDistance - boostEndDistance;
+			float extensionTime = this.boostLengthExtension / boostSpeed;
+			MoonBug.Log(string.Format("[StartBoost] Extended to end of TrackNode: {0} by {1} unscaledMeters and {2} seconds of boost pickup", (!(trackNode != null)) ? "(Queued)" : trackNode.name, this.boostLengthExtension, extensionTime), false);
 			PickupManager.PickupHandler pickupHandler;
-			if (flag)
+			if (trollcopterActive)
 			{
 				pickupHandler = SingletonMonoBehaviour<PickupManager>.Instance.GetActivePickupHandler(ePickups.Trollcopter);
 			}
@@ -530,8 +529,8 @@ public class BoostPickupController : SingletonMonoBehaviour<BoostPickupControlle
 			{
 				pickupHandler = SingletonMonoBehaviour<PickupManager>.Instance.GetActivePickupHandler(ePickups.BoostStart);
 			}
-			pickupHandler.AddTime(num5);
+			pickupHandler.AddTime(extensionTime);
 		}
-		return flag2;
+		return endFound;
 	}
 }
