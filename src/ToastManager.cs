@@ -54,8 +54,7 @@ public class ToastManager : SingletonMonoBehaviour<ToastManager>
     if (SingletonMonoBehaviour<GameController>.Instance.isLoading)
       return;
 
-    bool flag1 = UISingletonScreen<PauseMenu>.Instance != null && UISingletonScreen<PauseMenu>.Instance.IsScreenActive;
-    if (flag1)
+    if (UISingletonScreen<PauseMenu>.Instance != null && UISingletonScreen<PauseMenu>.Instance.IsScreenActive)
       return;
 
     switch (SingletonMonoBehaviour<GameController>.Instance.state)
@@ -110,15 +109,13 @@ public class ToastManager : SingletonMonoBehaviour<ToastManager>
   private void ToastAnimFinished()
   {
     ToastManager.ToastInstance toastInstance = GetActiveToast();
-    bool flag1 = toastInstance.m_Toast.isAnimatingOut();
-    if (!flag1)
+    if (!toastInstance.m_Toast.isAnimatingOut())
       return;
     toastInstance.m_Root.SetActive(false);
     // The slot is freed before the callback runs, so a callback that queues another toast gets it
     // shown on the next Update.
     m_activeType = ToastManager.eToastType.None;
-    bool flag2 = m_activeCallback != null;
-    if (flag2)
+    if (m_activeCallback != null)
       m_activeCallback();
     m_activeCallback = null;
     m_activeData = null;
@@ -130,8 +127,7 @@ public class ToastManager : SingletonMonoBehaviour<ToastManager>
   /// </summary>
   public void ClearAllToasts()
   {
-    bool flag = m_messageQueue != null;
-    if (!flag)
+    if (m_messageQueue == null)
       return;
     m_messageQueue.Clear();
   }

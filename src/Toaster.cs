@@ -46,8 +46,7 @@ public class Toaster : MonoBehaviour
 
   public void Set(ToastMessageData pData)
   {
-    bool flag = pData.layout == ToastMessageData.LayoutType.Daily;
-    if (flag)
+    if (pData.layout == ToastMessageData.LayoutType.Daily)
     {
       p_messageObject.SetActive(false);
       p_progressObject.SetActive(false);
@@ -60,15 +59,14 @@ public class Toaster : MonoBehaviour
       p_dailyObject.SetActive(false);
       // Only a positive total picks the progress layout, which also keeps the division below from
       // using zero.
-      bool flag1 = pData.total > 0;
-      p_messageObject.SetActive(!flag1);
-      p_progressObject.SetActive(flag1);
-      // Clears the previous toast's icon and texture so they do not carry over, since flag3 reads
+      bool showProgress = pData.total > 0;
+      p_messageObject.SetActive(!showProgress);
+      p_progressObject.SetActive(showProgress);
+      // Clears the previous toast's icon and texture so they do not carry over, since hasIcon reads
       // them.
       p_messageIcon.spriteName = null;
       p_messageTexture.mainTexture = null;
-      bool flag2 = flag1;
-      if (flag2)
+      if (showProgress)
       {
         p_progressMessage.text = pData.message;
 
@@ -76,7 +74,7 @@ public class Toaster : MonoBehaviour
         p_progressText.text = pData.amount.ToString() + "/" + pData.total.ToString();
         // For example, amount 3 and total 10 show "3/10" with the bar at 0.3. An amount above
         // total is not clamped.
-        p_progressBar.value = (float) pData.amount / (float) pData.total;
+        p_progressBar.value = (float) pData.amount / pData.total;
       }
       else
       {
@@ -89,9 +87,9 @@ public class Toaster : MonoBehaviour
 
         p_messageTexture.mainTexture = pData.rewardTexture;
         // With an icon or texture present the side label is shown, otherwise the centred one.
-        bool flag3 = p_messageIcon.spriteName != null || p_messageTexture.mainTexture != null;
-        p_messageMessage.gameObject.SetActive(flag3);
-        p_messageCenter.gameObject.SetActive(!flag3);
+        bool hasIcon = p_messageIcon.spriteName != null || p_messageTexture.mainTexture != null;
+        p_messageMessage.gameObject.SetActive(hasIcon);
+        p_messageCenter.gameObject.SetActive(!hasIcon);
       }
     }
     _activeData = pData;
@@ -102,9 +100,8 @@ public class Toaster : MonoBehaviour
   /// </summary>
   internal void Show()
   {
-    var activeData = _activeData;
-    if (activeData.rewardSoundIn != null)
-      activeData.rewardSoundIn.PlayClip();
+    if (_activeData.rewardSoundIn != null)
+      _activeData.rewardSoundIn.PlayClip();
     _state = Toaster.ToastState.In;
     // The 2 seconds count from Show, so they include the slide-in.
     _timeRemain = 2f;
@@ -112,20 +109,16 @@ public class Toaster : MonoBehaviour
 
   public void Update()
   {
-    bool flag1 = _state == Toaster.ToastState.In;
-    if (!flag1)
+    if (_state != Toaster.ToastState.In)
       return;
     // Unscaled time keeps the countdown running when timeScale is 0.
     _timeRemain -= Time.unscaledDeltaTime;
 
-    bool flag2 = (double) _timeRemain > 0.0;
-    if (flag2)
+    if (_timeRemain > 0f)
       return;
     _state = Toaster.ToastState.Out;
-    TweenPosition componentInChildren = GetComponentInChildren<TweenPosition>();
-    componentInChildren.PlayReverse();
-    bool flag3 = _activeData.rewardSoundOut != null;
-    if (!flag3)
+    GetComponentInChildren<TweenPosition>().PlayReverse();
+    if (_activeData.rewardSoundOut == null)
       return;
     _activeData.rewardSoundOut.PlayClip();
   }
