@@ -29,9 +29,9 @@ public class CraftedPickupController : SingletonMonoBehaviour<CraftedPickupContr
 
 	public int GetPickupQuantity(MiderelCraftablePickup lPickup)
 	{
-		int num;
-		SingletonMonoBehaviour<User>.Instance.GetSetting(lPickup.PlayerPrefsKey, out num);
-		return num;
+		int quantity;
+		SingletonMonoBehaviour<User>.Instance.GetSetting(lPickup.PlayerPrefsKey, out quantity);
+		return quantity;
 	}
 
 	public void ConsumePickup(MiderelCraftablePickup lPickup)

@@ -88,17 +88,17 @@ public class IntegerAnimCurve : IComparer<IntegerKeyframe> {
     if( this.keys.Count == 0 ) {
       return 0;
     }
-    int num = this.keys.BinarySearch( new IntegerKeyframe {
+    int index = this.keys.BinarySearch( new IntegerKeyframe {
       time = time,
       value = 0
     }, this );
-    if( num >= 0 ) {
-      return this.keys[num].value;
+    if( index >= 0 ) {
+      return this.keys[index].value;
     }
-    num = ~num;
-    if( num < this.keys.Count ) {
-      num--;
-      if( num < 0 ) {
+    index = ~index;
+    if( index < this.keys.Count ) {
+      index--;
+      if( index < 0 ) {
         // Before the first key, Default, Once and ClampForever hold the first value; other modes
         // log an error and return 0.
         switch( this.preWrapMode ) {
@@ -111,7 +111,7 @@ public class IntegerAnimCurve : IComparer<IntegerKeyframe> {
             return this.keys[0].value;
         }
       } else {
-        return this.keys[num].value;
+        return this.keys[index].value;
       }
     } else {
       switch( this.postWrapMode ) {
@@ -127,15 +127,15 @@ public class IntegerAnimCurve : IComparer<IntegerKeyframe> {
   }
 
   public int AddKey( IntegerKeyframe key ) {
-    int num = this.keys.BinarySearch( key, this );
+    int index = this.keys.BinarySearch( key, this );
     // A key at an existing time is replaced; the return is its index.
-    if( num >= 0 ) {
-      this.keys[num] = key;
+    if( index >= 0 ) {
+      this.keys[index] = key;
     } else {
-      num = ~num;
-      this.keys.Insert( num, key );
+      index = ~index;
+      this.keys.Insert( index, key );
     }
-    return num;
+    return index;
   }
 
   public void ClearKeys() {
