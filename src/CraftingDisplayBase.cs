@@ -322,10 +322,16 @@ public class CraftingDisplayBase : MonoBehaviour
             for (int i = 0; i < m_Rewards.Length; i++)
             {
                 // Each reward shows its per-craft quantity times the match count: a reward of 2
-                // with a match count of 3 shows 6. Assumes m_Rewards has no more tiles than the
-                // recipe has rewards.
-                m_Rewards[i].Init(m_CurrentRecipeLookup.Recipe.Rewards[i].Type, m_CurrentRecipeLookup.Recipe.Rewards[i].Quantity * m_CurrentRecipeLookup.Quantity);
-                m_Rewards[i].SetCountVisible(true);
+                // with a match count of 3 shows 6. Tiles beyond the recipe's rewards are cleared.
+                if (i < m_CurrentRecipeLookup.Recipe.Rewards.Length)
+                {
+                    m_Rewards[i].Init(m_CurrentRecipeLookup.Recipe.Rewards[i].Type, m_CurrentRecipeLookup.Recipe.Rewards[i].Quantity * m_CurrentRecipeLookup.Quantity);
+                    m_Rewards[i].SetCountVisible(true);
+                }
+                else
+                {
+                    m_Rewards[i].ClearDisplay();
+                }
             }
         }
     }

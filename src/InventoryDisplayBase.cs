@@ -57,12 +57,12 @@ public class InventoryDisplayBase : MonoBehaviour
             {
                 ShowCraftables(m_CraftingManager.AllCraftables);
             }
-        }
-        // Subscribed outside the null check above, so a missing manager fails here.
-        m_CraftingManager.OnInventoryModified += Refresh;   
-        if (m_CraftingDisplay != null)
-        {
-            m_CraftingDisplay.OnCraftingWindowUpdated += Refresh;
+            // Refresh reads the manager, so nothing calls it without one.
+            m_CraftingManager.OnInventoryModified += Refresh;
+            if (m_CraftingDisplay != null)
+            {
+                m_CraftingDisplay.OnCraftingWindowUpdated += Refresh;
+            }
         }
     }
 
